@@ -1,0 +1,8 @@
+namespace DAP_WPF.Services.Enums
+{
+    public enum DockableContentType
+    {
+        Document,
+        Tool
+    }
+}

@@ -1,0 +1,8 @@
+namespace DAP_WPF.Services
+{
+    public enum NullContentResolution
+    {
+        Clear,
+        Preserve
+    }
+}

@@ -1,0 +1,9 @@
+namespace DAP_WPF.Services
+{
+    public enum PrintEventSeverity
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

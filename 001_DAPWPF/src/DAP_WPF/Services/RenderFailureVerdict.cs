@@ -1,0 +1,9 @@
+namespace DAP_WPF.Services
+{
+    public enum RenderFailureVerdict
+    {
+        NotRenderFailure,
+        FirstOccurrence,
+        Suppressed
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZALRERIO.Dto.Models.Responses.PartResponses
+{
+    public class GetPartCopyTypeResponse : BaseResponse
+    {
+        public string PartCopyType { get; set; }
+    }
+}

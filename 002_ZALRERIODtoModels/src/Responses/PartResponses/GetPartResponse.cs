@@ -1,0 +1,7 @@
+namespace ZALRERIO.Dto.Models.Responses.PartResponses
+{
+    public class GetPartResponse : BaseResponse
+    {
+        public Part Part { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZALRERIO.Dto.Models.Responses.UserPatternResponses
+{
+    public class UserPatternCopyTypeResponse : BaseResponse
+    {
+        public string UserPatternCopyFlags { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMCustomRolesRequests
+{
+    public class UpdateCRMCustomRolePermissionRequest
+    {
+        public int PermissionLevelId { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System.ComponentModel.DataAnnotations;
+using ZALRERIO.Dto.Models.V3.Validators;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMCustomerRequests
+{
+    public class AddCommunicationPreferenceRequest
+    {
+        public bool EmailEnabled { get; set; }
+        public string EmailAddresses { get; set; }
+        public int EmailDeliveryModeId { get; set; }
+    }
+}

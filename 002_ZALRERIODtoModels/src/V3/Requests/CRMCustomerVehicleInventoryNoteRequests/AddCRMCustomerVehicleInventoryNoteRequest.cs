@@ -1,0 +1,11 @@
+using System.ComponentModel.DataAnnotations;
+using ZALRERIO.Dto.Models.V3.Validators;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMCustomerVehicleInventoryNoteRequests
+{
+    public class AddCRMCustomerVehicleInventoryNoteRequest
+    {
+        public string Note { get; set; }
+    }
+}

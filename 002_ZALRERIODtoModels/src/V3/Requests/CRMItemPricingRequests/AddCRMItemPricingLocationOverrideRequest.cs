@@ -1,0 +1,14 @@
+using System.ComponentModel.DataAnnotations;
+using ZALRERIO.Dto.Models.V3.Validators;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMItemPricingRequests
+{
+    public class AddCRMItemPricingLocationOverrideRequest
+    {
+        public int PricingTierId { get; set; }
+        public int? LocationId { get; set; }
+        public int CurrencyId { get; set; }
+        public decimal Amount { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMItemRequests
+{
+    public class AddCRMItemLocationRequest
+    {
+        public List<int> Locations { get; set; }
+    }
+}

@@ -1,0 +1,32 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using ZALRERIO.Dto.Common.Enums;
+using ZALRERIO.Dto.Common.Enums.CRM;
+using ZALRERIO.Dto.Models.V3.Validators;
+
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMItemRequests
+{
+    public class UpdateCRMItemRequest
+    {
+        public bool Inactive { get; set; }
+        public int SortOrder { get; set; }
+        public string SKU { get; set; }
+        public bool AllowQuantity { get; set; }
+        public string Description { get; set; }
+        public int CommissionTypeId { get; set; }
+        /// <summary>
+        /// Maps to <see cref="CRMCommissionTypes.FlagHours"/>
+        /// </summary>
+        public decimal? FlagHours { get; set; }
+        /// <summary>
+        /// Maps to <see cref="CRMCommissionTypes.PieceOfWork"/>
+        /// </summary>
+        public decimal? PieceOfWork { get; set; }
+        /// <summary>
+        /// Maps to <see cref="CRMCommissionTypes.PercentageOfTicket"/>
+        /// </summary>
+        public decimal? PercentageOfTicket { get; set; }
+        public int TechTrackingTypeId { get; set; }
+        public int? ServiceTypeId { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using ZALRERIO.Dto.Models.V3.Validators;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMPricingTierRequests
+{
+    public class AddPricingTierRequest
+    {
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public int SortOrder { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+using ZALRERIO.Dto.Models.V3.Validators;
+
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMPricingTierRequests
+{
+    public class UpdatePricingTierRequest
+    {
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public int SortOrder { get; set; }
+    }
+}

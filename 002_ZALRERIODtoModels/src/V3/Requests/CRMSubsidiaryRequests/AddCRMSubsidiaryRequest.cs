@@ -1,0 +1,15 @@
+using System.ComponentModel.DataAnnotations;
+using ZALRERIO.Dto.Models.V3.Validators;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMSubsidiaryRequests
+{
+    public class AddCRMSubsidiaryRequest
+    {
+        public string Name { get; set; }
+        public string AccountingSystemId { get; set; }
+        public string AccountingSystemDefaultFormId { get; set; }
+        public string AccountingSystemDefaultLocationId { get; set; }
+        public string DocumentNumberPrefix { get; set; }
+    }
+}

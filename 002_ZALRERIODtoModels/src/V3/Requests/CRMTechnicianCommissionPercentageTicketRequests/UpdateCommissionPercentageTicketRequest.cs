@@ -1,0 +1,10 @@
+using ZALRERIO.Dto.Models.V3.Validators;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMTechnicianCommissionPercentageTicketRequests
+{
+    public class UpdateCommissionPercentageTicketRequest
+    {
+        public decimal OverrideAmount { get; set; }
+    }
+}

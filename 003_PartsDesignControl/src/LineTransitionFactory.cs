@@ -1,0 +1,27 @@
+using PartsDesignControl.DrawingPath;
+using PartsDesignControl.DrawingPath.Transitions;
+
+namespace PartsDesignControl
+{
+    public class LineTransitionFactory
+    {
+
+        public LineTransitionFactory()
+        {
+        }
+
+
+        /// <summary>
+        /// MakeTransition
+        /// </summary>
+        /// <param name="start">start position</param>
+        /// <param name="end">end position</param>
+        /// <returns>LineTransition</returns>
+        public LineTransition MakeTransition(PointF start, PointF end)
+        {
+            var v1 = new Vertex(start.X, start.Y);
+            var v2 = new Vertex(end.X, end.Y);
+            return new LineTransition(v1, v2);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace PartsDesignControl.Nesting.Domain.ValueObjects
+{
+    public enum GridType
+    {
+        Standard = 1,
+        Compact = 2,
+    }
+}

@@ -1,0 +1,31 @@
+using PartsDesignControl.Command;
+
+namespace PartsDesignControl.Operation
+{
+  public class OperationDistributeHorizontal : Operation
+  {
+    public OperationDistributeHorizontal() : base()
+    {
+    }
+
+    public override string GetName()
+    {
+      return "Distribute Horizontal";
+    }
+
+    public override Operation NewInstance()
+    {
+      return new OperationDistributeHorizontal();
+    }
+
+    public override OperationType Execute(params object[] args)
+    {
+      PartsDesignControl.Command.ICommand command = new PartsDesignControl.Command.DistributeCommand(GetWorld(), GetSettings(),
+          GetWorld().GetSelection(), PartsDesignControl.Command.DistributeCommand.DistributeType.DistributeHorizontal);
+      command.Execute();
+      GetHistory().Add(command);
+      return OperationType.OneTimeOperation;
+    }
+
+  }
+}

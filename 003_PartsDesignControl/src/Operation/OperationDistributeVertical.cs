@@ -1,0 +1,31 @@
+using PartsDesignControl.Command;
+
+namespace PartsDesignControl.Operation
+{
+  public class OperationDistributeVertical : Operation
+  {
+    public OperationDistributeVertical() : base()
+    {
+    }
+
+    public override string GetName()
+    {
+      return "Distribute Vertical";
+    }
+
+    public override Operation NewInstance()
+    {
+      return new OperationDistributeVertical();
+    }
+
+    public override OperationType Execute(params object[] args)
+    {
+      PartsDesignControl.Command.ICommand command = new PartsDesignControl.Command.DistributeCommand(GetWorld(), GetSettings(),
+          GetWorld().GetSelection(), PartsDesignControl.Command.DistributeCommand.DistributeType.DistributeVertical);
+      command.Execute();
+      GetHistory().Add(command);
+      return OperationType.OneTimeOperation;
+    }
+
+  }
+}

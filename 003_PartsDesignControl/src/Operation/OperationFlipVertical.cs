@@ -1,0 +1,35 @@
+using PartsDesignControl.Command;
+
+namespace PartsDesignControl.Operation
+{
+  public class OperationFlipVertical : Operation
+  {
+    public OperationFlipVertical() : base()
+    {
+    }
+
+    public override string GetName()
+    {
+      return "Flip Vertical";
+    }
+
+    public override OperationType Execute(params object[] args)
+    {
+      if (GetWorld().GetSelection().Count() > 0)
+      {
+
+        PartsDesignControl.Command.ICommand command = new PartsDesignControl.Command.FlipCommand(GetWorld(), GetSettings(),
+            GetWorld().GetSelection(), PartsDesignControl.Command.FlipCommand.FlipType.FlipVertical);
+        command.Execute();
+        GetHistory().Add(command);
+
+      }
+      return OperationType.OneTimeOperation;
+    }
+
+    public override Operation NewInstance()
+    {
+      return new OperationFlipVertical();
+    }
+  }
+}

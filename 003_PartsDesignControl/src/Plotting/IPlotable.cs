@@ -1,0 +1,7 @@
+namespace PartsDesignControl.Plotting;
+
+public interface IPlotable
+{
+    string GetSummary();
+    void Plot();
+}

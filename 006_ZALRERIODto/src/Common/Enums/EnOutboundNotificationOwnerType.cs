@@ -1,0 +1,8 @@
+namespace ZALRERIO.Dto.Common.Enums
+{
+    public enum EnOutboundNotificationOwnerType
+    {
+        ZALRERIODeal = 1,
+        CRMDeal = 2
+    }
+}
