@@ -7,6 +7,7 @@ using ZALRERIO.Dto.Models.Responses.ApplicationResponses;
 using ZALRERIO.Dto.Models.Requests.DesignStudioRequests;
 using ZALRERIO.Dto.Models;
 using ZALRERIO.Dto.Models.Responses.DesignStudioResponses;
+using ZALRERIO.Dto.Models.Responses.PatternResponses;
 using ZALRERIO.Dto.Models.Requests.ApplicationRequests;
 
 namespace MelbeRa.DesignStudio.Interfaces

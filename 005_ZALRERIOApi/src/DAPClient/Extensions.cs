@@ -35,7 +35,7 @@ namespace ZALRERIO.Api.DAPClient
         public static string? GetAnyErrorMessage<T>(this ApiResponse<Result<T>> result) 
         {
             string? errorMessage = result.Content?.ErrorMessage;
-            if (errorMessage == null) errorMessage = result.Error?.GetDetailedErrorMessage();
+            if (errorMessage == null) errorMessage = (result.Error as ApiException)?.GetDetailedErrorMessage();
             if (errorMessage == null) errorMessage = $"HTTP {(int)result.StatusCode} {result.ReasonPhrase}";
             return errorMessage;
         }
@@ -43,7 +43,7 @@ namespace ZALRERIO.Api.DAPClient
         public static string? GetErrorMessage(this ApiResponse<Result> result)
         {
             string? errorMessage = result.Content?.ErrorMessage;
-            if (errorMessage == null) errorMessage = result.Error?.GetDetailedErrorMessage();
+            if (errorMessage == null) errorMessage = (result.Error as ApiException)?.GetDetailedErrorMessage();
             if (errorMessage == null) errorMessage = $"HTTP {(int)result.StatusCode} {result.ReasonPhrase}";
             return errorMessage;
         }

@@ -3,6 +3,7 @@ using ZALRERIO.Dto.Models;
 using ZALRERIO.Dto.Models.Requests.DAPRequests;
 using ZALRERIO.Dto.Models.Responses.DAPResponses;
 using ZALRERIO.Dto.Models.Responses.PlotResponses;
+using ZALRERIO.Dto.Models.Responses.PlotLabelResponses;
 using ZALRERIO.Api.DAP;
 
 namespace ZALRERIO.Api.DAPClient

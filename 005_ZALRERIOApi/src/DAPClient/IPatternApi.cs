@@ -2,8 +2,6 @@ using Newtonsoft.Json;
 using Refit;
 using System.Threading.Tasks;
 using ZALRERIO.Dto.Models;
-using ZALRERIO.Dto.Models.Requests.MaterialUsageRequests;
-using ZALRERIO.Dto.Models.Responses.MyCutsResponses;
 using ZALRERIO.Dto.Models.Responses.PatternResponses;
 using ZALRERIO.Dto.Models.V2.Requests.UserPatternsRequests;
 

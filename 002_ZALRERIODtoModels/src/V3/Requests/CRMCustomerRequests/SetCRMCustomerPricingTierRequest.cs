@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations.Schema;
 
-using ZALRERIO.Dto.Models.V3.Validators;
 
 namespace ZALRERIO.Dto.Models.V3.Requests.CRMCustomerRequests
 {

@@ -1,4 +1,3 @@
-using ZALRERIO.Dto.Models.V3.Validators;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 

@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using ZALRERIO.Dto.Models.V3.Validators;
 using System.ComponentModel.DataAnnotations.Schema;
 
 namespace ZALRERIO.Dto.Models.V3.Requests.CRMCustomerVehicleInventoryRequests

@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations.Schema;
-using ZALRERIO.Dto.Models.V3.Validators;
 
 namespace ZALRERIO.Dto.Models.V3.Requests.CRMItemPricingRequests
 {

@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
-using ZALRERIO.Dto.Models.V3.Validators;
 
 namespace ZALRERIO.Dto.Models.V3.Requests.CRMPricingTierRequests
 {

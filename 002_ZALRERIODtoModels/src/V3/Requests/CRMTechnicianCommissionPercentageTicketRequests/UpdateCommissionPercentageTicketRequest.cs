@@ -1,4 +1,3 @@
-using ZALRERIO.Dto.Models.V3.Validators;
 using System.ComponentModel.DataAnnotations.Schema;
 
 namespace ZALRERIO.Dto.Models.V3.Requests.CRMTechnicianCommissionPercentageTicketRequests

@@ -2,7 +2,6 @@ using ZALRERIO.Dto.Common.Enums;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
-using ZALRERIO.Dto.Models.V3.Validators;
 
 namespace ZALRERIO.Dto.Models.V3.Requests.CRMVehicleWarrantyRequests
 {

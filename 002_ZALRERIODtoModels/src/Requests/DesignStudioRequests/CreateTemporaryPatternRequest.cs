@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Models.Requests.DesignStudioRequests
+{
+    public class CreateTemporaryPatternRequest
+    {
+    }
+}

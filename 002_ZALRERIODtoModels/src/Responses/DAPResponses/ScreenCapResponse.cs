@@ -1,0 +1,7 @@
+namespace ZALRERIO.Dto.Models.Responses.DAPResponses
+{
+    public class ScreenCapResponse
+    {
+        public bool Allowed { get; set; }
+    }
+}

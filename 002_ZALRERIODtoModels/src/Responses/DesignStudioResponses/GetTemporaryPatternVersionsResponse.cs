@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Models.Responses.DesignStudioResponses
+{
+    public class GetTemporaryPatternVersionsResponse
+    {
+    }
+}

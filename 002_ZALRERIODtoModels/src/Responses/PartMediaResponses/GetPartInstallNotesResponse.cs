@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Models.Responses.PartMediaResponses
+{
+    public class GetPartInstallNotesResponse
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Models.Responses.PartResponses
+{
+    public class Part
+    {
+    }
+}

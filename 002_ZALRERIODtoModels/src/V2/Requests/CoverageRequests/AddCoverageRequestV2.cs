@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Models.V2.Requests.CoverageRequests
+{
+    public class AddCoverageRequestV2
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Models.V2.Requests.UserPatternsRequests
+{
+    public class SaveRevisionWithPartNumberRequest
+    {
+    }
+}

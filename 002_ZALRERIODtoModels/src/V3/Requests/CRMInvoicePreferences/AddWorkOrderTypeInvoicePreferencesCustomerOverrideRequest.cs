@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMInvoicePreferences
+{
+    public class AddWorkOrderTypeInvoicePreferencesCustomerOverrideRequest
+    {
+    }
+}

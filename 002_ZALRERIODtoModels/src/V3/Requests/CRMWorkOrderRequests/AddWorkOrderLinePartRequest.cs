@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Models.V3.Requests.CRMWorkOrderRequests
+{
+    public class AddWorkOrderLinePartRequest
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Models.V3.Response.CRMWorkOrderResponses
+{
+    public class GetWorkOrderLinePartsResponse
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Models.V3.Response.LocationResponses
+{
+    public class GetLocationRequirementsResponse
+    {
+    }
+}

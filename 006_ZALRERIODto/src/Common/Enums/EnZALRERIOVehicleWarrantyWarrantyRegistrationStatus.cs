@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Common.Enums
+{
+    public enum EnZALRERIOVehicleWarrantyWarrantyRegistrationStatus
+    {
+    }
+}

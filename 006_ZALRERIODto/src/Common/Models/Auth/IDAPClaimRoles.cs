@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Common.Models.Auth
+{
+    public interface IDAPClaimRoles
+    {
+    }
+}

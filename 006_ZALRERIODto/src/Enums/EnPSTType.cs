@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Enums
+{
+    public enum EnPSTType
+    {
+    }
+}
