@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing;
 
-namespace PartsDesignControl.Geo;
+namespace PartsDesignControl.MathLib;
 
 public class LineD:Intersectable
 {
@@ -59,6 +59,13 @@ public class LineD:Intersectable
         this.mEnd.Y = ey;
 	}
 
+	/// <summary>The part of the line start..end between the parameters minParam and maxParam (0..1 is the whole line).</summary>
+	public LineD(PointD start, PointD end, double minParam, double maxParam)
+		: this(start.X + (end.X - start.X) * minParam, start.Y + (end.Y - start.Y) * minParam,
+			start.X + (end.X - start.X) * maxParam, start.Y + (end.Y - start.Y) * maxParam)
+	{
+	}
+
 	public double Length()
 	{
 		return Math.Sqrt(Math.Pow(this.mStart.X - this.mEnd.X, 2.0) + Math.Pow(this.mStart.Y - this.mEnd.Y, 2.0));
@@ -113,7 +120,7 @@ public class LineD:Intersectable
 		return new Rectangle(x, y, x2 - x, y2 - y);
 	}
 
-	public bool GetIntersections(LineD l, ref ArrayList intersectionPoints)
+	public bool GetIntersections(LineD l, ArrayList intersectionPoints)
 	{
 		double x1 = this.Start.X;
         double y1 = this.Start.Y;
@@ -146,7 +153,7 @@ public class LineD:Intersectable
 		{
 			double ix = x1 + u * dx1;
 			double iy = y1 + u * dy1;
-			intersectionPoints.Add(new PointD(ix, iy));
+			intersectionPoints.Add(new DrawingPathLib.Intersection.IntersectionResult(u, t, new PointD(ix, iy)));
 			return true;
 		}
 		return false;

@@ -1,4 +1,4 @@
-namespace PartsDesignControl.Geo;
+namespace PartsDesignControl.MathLib;
 
 public struct PointD
 {
@@ -35,5 +35,10 @@ public struct PointD
 
 		this.x = x;
 		this.y = y;
+	}
+
+	public PointD(System.Drawing.PointF p)
+		: this(p.X, p.Y)
+	{
 	}
 }
