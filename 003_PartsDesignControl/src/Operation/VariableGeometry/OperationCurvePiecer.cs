@@ -3,6 +3,7 @@ using PartsDesignControl.Command;
 using PartsDesignControl.Command.VariableGeometry.TrailingEdge;
 using PartsDesignControl.LanguageSupport;
 using ContourLib;
+using PartsDesignControl.Tessellation;
 
 namespace PartsDesignControl.Operation.VariableGeometry
 {
