@@ -31,6 +31,7 @@ namespace PartsDesignControl
     {
         Normal = 0,
         LabelOnly = 1,
+        PhysicalOnly = 2,
     }
 
     public enum DrawingModes

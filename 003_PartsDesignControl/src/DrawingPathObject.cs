@@ -1,7 +1,6 @@
 using PartsDesignControl.DrawingPath;
 using PartsDesignControl.DrawingPath.Iterator;
 using PartsDesignControl.DrawingPath.Transitions;
-using PartsDesignControl.DrawingPath.Visitor;
 using PartsDesignControl.MathLib;
 using System.Collections;
 

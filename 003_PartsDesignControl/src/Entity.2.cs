@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using PartsDesignControl.DrawingItems.DirectionArrow;
+using static PartsDesignControl.DrawingItems.DirectionArrow;
 using PartsDesignControl.Tessellation;
 
 

@@ -27,18 +27,6 @@ namespace PartsDesignControl.Command.VariableGeometry
         AllSharp = 2,
         Symmetric = 3,
     }
-
-    public enum WrapEdgeSkipReason
-    {
-        OutlineNotClosed = 1,
-        SpanTouchesWrapTag = 2,
-        DegenerateSpan = 3,
-        ZeroOrNegativeExtension = 4,
-        ZeroOrNegativeRoundedRadius = 9,
-        SpanEndpointOnCurveSegment = 10,
-        OffsetCollapsedToDegenerate = 11,
-        InwardOffsetFolds = 12,
-    }
 }
 
 namespace PartsDesignControl.Command.VariableGeometry.TrailingEdge

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using ZALRERIO.Common;
 
 namespace PartsDesignControl.Command
 {

@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using PartsDesignControl.Colorize;
 /***************************************************************
  * ArtworkVectorItem                                            
  * Graph of artwork vectors of entities                  

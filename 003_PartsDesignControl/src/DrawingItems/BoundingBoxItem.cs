@@ -1,7 +1,5 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using PartsDesignControl.Colorize;
-using DrawingExtensions;
 /***************************************************************
  * BoundingBoxItem                                             
  * Draws a DrawingItem's bounding box.                                   

@@ -1,8 +1,6 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using PartsDesignControl.Colorize;
 using System;
-using DrawingExtensions;
 /***************************************************************
  * ControlHandle                                               
  * Draggable controlpoint of curves.                                   

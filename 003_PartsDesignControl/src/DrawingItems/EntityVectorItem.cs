@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using PartsDesignControl.Colorize;
 /***************************************************************
  * EntityVectorItem                                            
  * Graph of vectors on the curves of entities                  

@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using PartsDesignControl.Colorize;
-using PartsDesignControl.Core;
 
 namespace PartsDesignControl.DrawingItems
 {

@@ -2073,7 +2073,7 @@ public class DXFImporter : FileImporter
                 {
                     path.Transform(ref mapMatrix, transformed);
                     var entities = global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.SkPathToEntities(transformed, settings, null);
-                    foreach (var entity in entities)
+                    foreach (Entity entity in entities)
                     {
                         if (entity != null && entity.VertexCount >= 2)
                             d.Add(entity);

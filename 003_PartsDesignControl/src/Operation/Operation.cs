@@ -1,6 +1,5 @@
 using PartsDesignControl.Command;
 using System;
-using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -103,7 +102,7 @@ namespace PartsDesignControl.Operation
         protected MouseDragInfo GetMouse() { return mMouse; }
         private MouseDragInfo mMouse;
         private CommandHistory mHistory;
-        private Drawing mWorld;
+        protected Drawing mWorld;
         private DrawingSettings mSettings;
 
         public virtual bool DefaultDisplayControlPoints() { return false; }

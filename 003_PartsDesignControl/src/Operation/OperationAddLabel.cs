@@ -11,7 +11,7 @@ namespace PartsDesignControl.Operation
 
         override public void MouseDown(DrawingSettings settings, Drawing m)
         {
-            DrawingItem p = new PartsDesignControl.DrawingItems.Label(GetMouse().CurrentPoint);
+            DrawingItem p = new global::PartsDesignControl.DrawingItems.Label(GetMouse().CurrentPoint);
             m.Add(p);
         }
 

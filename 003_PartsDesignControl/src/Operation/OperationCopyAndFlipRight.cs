@@ -47,7 +47,7 @@ namespace PartsDesignControl.Operation
 
         Selection selCopy = GetWorld().GetSelection().Clone();
 
-        PartsDesignControl.Command.ICommand command = new PartsDesignControl.Command.CopyAndFlipCommand(GetWorld(), GetSettings(),
+        global::PartsDesignControl.Command.ICommand command = new global::PartsDesignControl.Command.CopyAndFlipCommand(GetWorld(), GetSettings(),
             GetWorld().GetSelection(), MirrorTransform);
         command.Execute();
         GetHistory().Add(command);
@@ -70,7 +70,7 @@ namespace PartsDesignControl.Operation
           Vertex firstStart = firstEntity.GetVertexAtPosition(0);
           Vertex secondStart = secondEntity.GetVertexAtPosition(0);
 
-          PartsDesignControl.Command.AttachEntityCommand attachCommand = new PartsDesignControl.Command.AttachEntityCommand(GetWorld(), GetSettings(),
+          global::PartsDesignControl.Command.AttachEntityCommand attachCommand = new global::PartsDesignControl.Command.AttachEntityCommand(GetWorld(), GetSettings(),
             firstStart.GetParentEntity(), firstStart, secondStart.GetParentEntity(), secondStart);
           GetHistory().Add(attachCommand);
           attachCommand.Execute();
@@ -105,7 +105,7 @@ namespace PartsDesignControl.Operation
 
             if (DoVerticesMatch(startVertex, endVertex))
             {
-              PartsDesignControl.Command.SelfAttachEntityCommand selfAttach = new PartsDesignControl.Command.SelfAttachEntityCommand(
+              global::PartsDesignControl.Command.SelfAttachEntityCommand selfAttach = new global::PartsDesignControl.Command.SelfAttachEntityCommand(
                 GetWorld(), GetSettings(), selfAttachEntity, false);
               GetHistory().Add(selfAttach);
               selfAttach.Execute();

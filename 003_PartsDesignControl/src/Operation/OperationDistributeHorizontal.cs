@@ -20,8 +20,8 @@ namespace PartsDesignControl.Operation
 
     public override OperationType Execute(params object[] args)
     {
-      PartsDesignControl.Command.ICommand command = new PartsDesignControl.Command.DistributeCommand(GetWorld(), GetSettings(),
-          GetWorld().GetSelection(), PartsDesignControl.Command.DistributeCommand.DistributeType.DistributeHorizontal);
+      global::PartsDesignControl.Command.ICommand command = new global::PartsDesignControl.Command.DistributeCommand(GetWorld(), GetSettings(),
+          GetWorld().GetSelection(), global::PartsDesignControl.Command.DistributeCommand.DistributeType.DistributeHorizontal);
       command.Execute();
       GetHistory().Add(command);
       return OperationType.OneTimeOperation;

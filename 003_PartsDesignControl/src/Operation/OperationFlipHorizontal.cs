@@ -17,8 +17,8 @@ namespace PartsDesignControl.Operation
     {
       if (GetWorld().GetSelection().Count() > 0)
       {
-        PartsDesignControl.Command.ICommand command = new PartsDesignControl.Command.FlipCommand(GetWorld(), GetSettings(),
-            GetWorld().GetSelection(), PartsDesignControl.Command.FlipCommand.FlipType.FlipHorizontal);
+        global::PartsDesignControl.Command.ICommand command = new global::PartsDesignControl.Command.FlipCommand(GetWorld(), GetSettings(),
+            GetWorld().GetSelection(), global::PartsDesignControl.Command.FlipCommand.FlipType.FlipHorizontal);
         command.Execute();
         GetHistory().Add(command);
       }

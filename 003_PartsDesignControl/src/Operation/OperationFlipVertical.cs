@@ -18,8 +18,8 @@ namespace PartsDesignControl.Operation
       if (GetWorld().GetSelection().Count() > 0)
       {
 
-        PartsDesignControl.Command.ICommand command = new PartsDesignControl.Command.FlipCommand(GetWorld(), GetSettings(),
-            GetWorld().GetSelection(), PartsDesignControl.Command.FlipCommand.FlipType.FlipVertical);
+        global::PartsDesignControl.Command.ICommand command = new global::PartsDesignControl.Command.FlipCommand(GetWorld(), GetSettings(),
+            GetWorld().GetSelection(), global::PartsDesignControl.Command.FlipCommand.FlipType.FlipVertical);
         command.Execute();
         GetHistory().Add(command);
 

@@ -48,13 +48,13 @@ namespace PartsDesignControl.Operation
 
       if (mSecondEntity != null && m.GetSelection().Count() > 0)
       {
-        PartsDesignControl.Command.GroupCopyFlipTranslateCommand command = new PartsDesignControl.Command.GroupCopyFlipTranslateCommand(settings, m,
+        global::PartsDesignControl.Command.GroupCopyFlipTranslateCommand command = new global::PartsDesignControl.Command.GroupCopyFlipTranslateCommand(settings, m,
             m.GetSelection(), mSecondEntity);
         command.Execute();
         GetHistory().Add(command);
         string opToRun = "New Pointer";
         settings.NotifyUser("Items copied and moved about selected entity.", false);
-        PartsDesignControl.Operation.ZoomHelper.ZoomExtents(m, settings);
+        global::PartsDesignControl.Operation.ZoomHelper.ZoomExtents(m, settings);
         settings.SetCurrentTool(opToRun);
       }
     }

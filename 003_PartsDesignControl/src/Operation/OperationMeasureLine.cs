@@ -19,7 +19,7 @@ namespace PartsDesignControl.Operation
             	{
             		float zoomFactor = d.GetZoom();
 
-            		using Font displayFont = new Font("Arial", 10 / zoomFactor);
+            		using System.Drawing.Font displayFont = new System.Drawing.Font("Arial", 10 / zoomFactor);
             		SolidBrush textbrush = new SolidBrush(d.GetColorizer().GetMeasureLineTextColor());
             		g.ScaleTransform(1, -1);
             		g.DrawString(GetDisplayValue(d, (float)Length), displayFont, textbrush, new PointF(myM.CurrentPoint.X, -myM.CurrentPoint.Y - .2f / zoomFactor), StringFormat.GenericDefault);

@@ -577,7 +577,7 @@ namespace PartsDesignControl.Command.VariableGeometry
         {
             try
             {
-                Entities currentGroup = GroupHelper.GetGroupContainingEntity(mDrawing, originalEntity);
+                Group currentGroup = GroupHelper.GetGroupContainingEntity(mDrawing, originalEntity);
                 currentGroup?.Add(newEntity.GetSelectionItem());
             }
             catch (Exception)

@@ -1,4 +1,3 @@
-using PartsDesignControl.Command.VariableGeometry.Commands;
 
 namespace PartsDesignControl.Command.VariableGeometry
 {

@@ -8,7 +8,7 @@ public class OperationMarkArtworkPosition : Operation
 
     public override Operation.OperationType Execute (params object?[] args)
     {
-        var c = new PartsDesignControl.Command.CommandMarkArtworkPosition (GetWorld ());
+        var c = new global::PartsDesignControl.Command.CommandMarkArtworkPosition (GetWorld ());
         c.Execute ();
         GetHistory ().Add (c);
 

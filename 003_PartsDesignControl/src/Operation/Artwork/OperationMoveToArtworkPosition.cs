@@ -10,7 +10,7 @@ public class OperationMoveToArtworkPosition : Operation
     {
         GetSettings ().SetCurrentTool ("New Pointer");
 
-        PartsDesignControl.Command.ICommand c = new PartsDesignControl.Command.MoveToArtworkPositionCommand (GetWorld ());
+        global::PartsDesignControl.Command.ICommand c = new global::PartsDesignControl.Command.MoveToArtworkPositionCommand (GetWorld ());
         c.Execute ();
         GetHistory ().Clear ();
         ZoomHelper.ZoomExtents(GetWorld (), GetSettings ());

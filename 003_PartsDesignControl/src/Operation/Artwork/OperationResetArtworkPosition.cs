@@ -1,6 +1,6 @@
 namespace PartsDesignControl.Operation.Artwork;
 
-using PartsDesignControl.Command;
+using global::PartsDesignControl.Command;
 
 public class OperationResetArtworkPosition : Operation
 {

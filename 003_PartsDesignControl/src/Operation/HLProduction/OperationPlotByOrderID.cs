@@ -13,13 +13,13 @@ namespace PartsDesignControl.Operation.HLProduction
 	/// <summary>
 	/// Summary description for OperationPlotByOrderID.
 	/// </summary>
-	public class OperationPlotByOrderID : PartsDesignControl.Operation.Operation
+	public class OperationPlotByOrderID : global::PartsDesignControl.Operation.Operation
 	{
 		public OperationPlotByOrderID()
 		{
 		}
 
-		public override PartsDesignControl.Operation.Operation NewInstance()
+		public override global::PartsDesignControl.Operation.Operation NewInstance()
 		{
 			return new OperationPlotByOrderID();
 		}
@@ -31,12 +31,12 @@ namespace PartsDesignControl.Operation.HLProduction
 			return "Plot By Order ID";
 		}
 
-        public override PartsDesignControl.Operation.Operation.OperationType Execute( params object[] args )
+        public override global::PartsDesignControl.Operation.Operation.OperationType Execute( params object[] args )
 		{
             throw new System.NotSupportedException("OperationPlotByOrderID.Execute is obsolete. Use ExecuteAsync (DD-389).");
 		}
 
-        public override async System.Threading.Tasks.Task<PartsDesignControl.Operation.Operation.OperationType> ExecuteAsync( object[] args, System.Threading.CancellationToken cancellationToken = default )
+        public override async System.Threading.Tasks.Task<global::PartsDesignControl.Operation.Operation.OperationType> ExecuteAsync( object[] args, System.Threading.CancellationToken cancellationToken = default )
         {
             if( args.Length < 3 )
             {

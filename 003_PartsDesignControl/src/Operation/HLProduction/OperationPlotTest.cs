@@ -13,13 +13,13 @@ namespace PartsDesignControl.Operation.HLProduction
 	/// <summary>
 	/// Summary description for OperationPlotTest.
 	/// </summary>
-	public class OperationPlotTest : PartsDesignControl.Operation.Operation
+	public class OperationPlotTest : global::PartsDesignControl.Operation.Operation
 	{
 		public OperationPlotTest()
 		{
 		}
 
-		public override PartsDesignControl.Operation.Operation NewInstance()
+		public override global::PartsDesignControl.Operation.Operation NewInstance()
 		{
 			return new OperationPlotTest();
 		}
@@ -30,12 +30,12 @@ namespace PartsDesignControl.Operation.HLProduction
 			return "Flatbed Plot Alignment Test";
 		}
 
-		public override PartsDesignControl.Operation.Operation.OperationType Execute( params object[] args )
+		public override global::PartsDesignControl.Operation.Operation.OperationType Execute( params object[] args )
 		{
             throw new System.NotSupportedException("OperationPlotTest.Execute is obsolete. Use ExecuteAsync (DD-389).");
 		}
 
-        public override async System.Threading.Tasks.Task<PartsDesignControl.Operation.Operation.OperationType> ExecuteAsync( object[] args, System.Threading.CancellationToken cancellationToken = default )
+        public override async System.Threading.Tasks.Task<global::PartsDesignControl.Operation.Operation.OperationType> ExecuteAsync( object[] args, System.Threading.CancellationToken cancellationToken = default )
         {
             PrinterSettings printerSettings = (PrinterSettings)args[0];
 

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Diagnostics;
 using PartsDesignControl.DrawingItems;
-using PartsDesignControl.DrawingItems.DirectionArrow;
+using static PartsDesignControl.DrawingItems.DirectionArrow;
 
 #endregion
 

@@ -147,7 +147,7 @@ namespace PartsDesignControl.Operation.VertexOps
 
                 if (mEntity1 != null && mEntity2 != null)
                 {
-                    var results = PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(mEntity2, mEntity1, mDrawingSettings);
+                    var results = global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(mEntity2, mEntity1, mDrawingSettings);
                     foreach (var entity in results)
                     {
                         var drawingPath = EntityToDrawingPath(entity);
@@ -187,7 +187,7 @@ namespace PartsDesignControl.Operation.VertexOps
 
                 if (mEntity1 != null && mEntity2 != null)
                 {
-                    var results = PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(mEntity1, mEntity2, mDrawingSettings);
+                    var results = global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(mEntity1, mEntity2, mDrawingSettings);
                     foreach (var entity in results)
                     {
                         var drawingPath = EntityToDrawingPath(entity);
@@ -228,7 +228,7 @@ namespace PartsDesignControl.Operation.VertexOps
 
                 if (mEntity1 != null && mEntity2 != null)
                 {
-                    var results = PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Intersection(mEntity1, mEntity2, mDrawingSettings);
+                    var results = global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Intersection(mEntity1, mEntity2, mDrawingSettings);
                     foreach (var entity in results)
                     {
                         var drawingPath = EntityToDrawingPath(entity);
@@ -257,7 +257,7 @@ namespace PartsDesignControl.Operation.VertexOps
 
                 if (mEntity1 != null && mEntity2 != null)
                 {
-                    var results = PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Union(mEntity1, mEntity2, mDrawingSettings);
+                    var results = global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Union(mEntity1, mEntity2, mDrawingSettings);
                     foreach (var entity in results)
                     {
                         var drawingPath = EntityToDrawingPath(entity);
@@ -326,7 +326,7 @@ namespace PartsDesignControl.Operation.VertexOps
                 }
                 catch (Exception)
                 {
-                    PartsDesignControl.Localization.MessageBoxExPdc.Show(Localization.PdcLanguageManager.GetMessagesString("Error.PathMergeAdditional", ""), Localization.PdcLanguageManager.GetMessagesString("Title.Error", "Error"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                    global::PartsDesignControl.Localization.MessageBoxExPdc.Show(Localization.PdcLanguageManager.GetMessagesString("Error.PathMergeAdditional", ""), Localization.PdcLanguageManager.GetMessagesString("Title.Error", "Error"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
             return null;

@@ -74,7 +74,7 @@ namespace PartsDesignControl.Operation.VertexOps
                 ArrayList arrayList2 = new ArrayList();
                 foreach (Entity item in arrayList)
                 {
-                    foreach (Entity item2 in PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(item, rectangle, GetSettings()))
+                    foreach (Entity item2 in global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(item, rectangle, GetSettings()))
                     {
                         item2.EntityPosition = item.EntityPosition;
                         item2.EntityVector = item.EntityVector;
@@ -83,7 +83,7 @@ namespace PartsDesignControl.Operation.VertexOps
                         item2.CoverageId = item.CoverageId;
                         arrayList2.Add(item2);
                     }
-                    foreach (Entity item3 in PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Intersection(item, rectangle, GetSettings()))
+                    foreach (Entity item3 in global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Intersection(item, rectangle, GetSettings()))
                     {
                         item3.EntityPosition = item.EntityPosition;
                         item3.EntityVector = item.EntityVector;

@@ -26,7 +26,7 @@ public class OperationWrapEdge : OperationPointer
 
     /// <summary>Raised with the number of hood items refused selection and
     /// the gesture that attempted to select them.</summary>
-    public event Action<int, PartsDesignControl.Operation.Positioning.OperationPointer.SelectionGesture>? SelectionRejected;
+    public event Action<int, global::PartsDesignControl.Operation.Positioning.OperationPointer.SelectionGesture>? SelectionRejected;
 
     /// <summary>Number of hood items stripped from the selection when the
     /// tool was entered.</summary>

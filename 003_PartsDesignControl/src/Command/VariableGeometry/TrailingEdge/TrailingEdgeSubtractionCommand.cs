@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
-using PartsDesignControl.Core.ApplicationConsoleShell;
-using PartsDesignControl.DrawingObject;
 
 namespace PartsDesignControl.Command.VariableGeometry.TrailingEdge
 {
@@ -70,8 +68,8 @@ namespace PartsDesignControl.Command.VariableGeometry.TrailingEdge
 						{
 							if (segment.GetStartVertex().EgressType == VertexType.CurveHood)
 							{
-								PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator translator =
-									new PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator(
+								global::PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator translator =
+									new global::PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator(
 									entity.EntityPosition,
 									entity.EntityVector,
 									entity.ArtworkPosition,
@@ -158,8 +156,8 @@ namespace PartsDesignControl.Command.VariableGeometry.TrailingEdge
 					int curveCounter = 0;
 					foreach (MasterCurveEntitySegment sourceSegment in masterCurveSegments)
 					{
-						PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator artworkTranslator =
-							new PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator(
+						global::PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator artworkTranslator =
+							new global::PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator(
 							sourceSegment.Entity.ArtworkPosition,
 							sourceSegment.Entity.ArtworkVector,
 							sourceSegment.Entity.EntityPosition,
@@ -263,8 +261,8 @@ namespace PartsDesignControl.Command.VariableGeometry.TrailingEdge
 											{
 												usedEntities.Add(currentEntity);
 
-												PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator deltaTranslator =
-													new PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator(
+												global::PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator deltaTranslator =
+													new global::PartsDesignControl.Operation.Artwork.ArtworkDeltaCalculator(
 													currentEntity.ArtworkPosition,
 													currentEntity.ArtworkVector,
 													currentEntity.EntityPosition,
@@ -312,7 +310,7 @@ namespace PartsDesignControl.Command.VariableGeometry.TrailingEdge
 																else
 																{
 																	ArrayList differenceResults =
-																		PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(
+																		global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(
 																			newEntity,
 																			modifiedEntity,
 																			mSettings);
