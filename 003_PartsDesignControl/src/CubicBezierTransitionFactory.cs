@@ -20,8 +20,8 @@ namespace PartsDesignControl
         /// <param name="cp2">control point two</param>
         /// <returns>CubicBezierTransition</returns>
         public CubicBezierTransition MakeTransition(PointF start, PointF end, PointF cp1, PointF cp2) {
-            var v1 = new Vertex(start.X, start.Y);
-            var v2 = new Vertex(end.X, end.Y);
+            var v1 = new DrawingPath.Vertex(start.X, start.Y);
+            var v2 = new DrawingPath.Vertex(end.X, end.Y);
             return new CubicBezierTransition(v1, v2, cp1, cp2);
         }
 

@@ -162,7 +162,7 @@ public partial class Entity : DrawingItem, VertexParent, ICloneable {
             // so each segment crossing it twice gives its own span.
             for (int i = 0; i < segmentCount; i++) {
                 int nextIndex = (i + 1) % n;
-                var crossings = FindCircleSegmentIntersections(i, nextIndex, center, radius);
+                List<(float t, PointF pt)> crossings = FindCircleSegmentIntersections(i, nextIndex, center, radius);
                 if (crossings.Count >= 2) {
                     spans.Add((i, crossings[0].t, crossings[0].pt, i, crossings[1].t, crossings[1].pt));
                 }
@@ -222,7 +222,7 @@ public partial class Entity : DrawingItem, VertexParent, ICloneable {
             float eT = 0f;
             PointF eP = PointF.Empty;
             if (entryOnCircle) {
-                var crossings = FindCircleSegmentIntersections(entrySeg, startV, center, radius);
+                List<(float t, PointF pt)> crossings = FindCircleSegmentIntersections(entrySeg, startV, center, radius);
                 if (crossings.Count > 0) {
                     var last = crossings[crossings.Count - 1];
                     eIn = entrySeg; eT = last.t; eP = last.pt;
@@ -238,7 +238,7 @@ public partial class Entity : DrawingItem, VertexParent, ICloneable {
             float xT = 0f;
             PointF xP = PointF.Empty;
             if (exitOnCircle) {
-                var crossings = FindCircleSegmentIntersections(endV, exitSeg, center, radius);
+                List<(float t, PointF pt)> crossings = FindCircleSegmentIntersections(endV, exitSeg, center, radius);
                 if (crossings.Count > 0) {
                     var first = crossings[0];
                     xOut = endV; xT = first.t; xP = first.pt;

@@ -484,8 +484,8 @@ namespace PartsDesignControl
                 float a2 = (float)(Math.Atan2(t2.Y - center.Y, t2.X - center.X) * 180.0 / Math.PI);
 
                 // Build both the shorter and the longer arc.
-                var shortSegs = IO.GeometryConversion.ArcToBezier(center.X, center.Y, radius, a1, a2, true);
-                var longSegs = IO.GeometryConversion.ArcToBezier(center.X, center.Y, radius, a1, a2, false);
+                List<(PointF a, PointF h1, PointF h2, PointF b)> shortSegs = IO.GeometryConversion.ArcToBezier(center.X, center.Y, radius, a1, a2, true);
+                List<(PointF a, PointF h1, PointF h2, PointF b)> longSegs = IO.GeometryConversion.ArcToBezier(center.X, center.Y, radius, a1, a2, false);
 
                 // Skip when neither arc could be built.
                 if (shortSegs.Count == 0 && longSegs.Count == 0) continue;

@@ -19,8 +19,8 @@ namespace PartsDesignControl
         /// <returns>LineTransition</returns>
         public LineTransition MakeTransition(PointF start, PointF end)
         {
-            var v1 = new Vertex(start.X, start.Y);
-            var v2 = new Vertex(end.X, end.Y);
+            var v1 = new DrawingPath.Vertex(start.X, start.Y);
+            var v2 = new DrawingPath.Vertex(end.X, end.Y);
             return new LineTransition(v1, v2);
         }
     }

@@ -779,7 +779,7 @@ namespace PartsDesignControl.IO
             DrawingSettings settings, float cx, float cy, float r, float startAngleDeg, float endAngleDeg,
             bool ccw, Matrix ctm, ref PointF currentPoint)
         {
-            var arcSegments = GeometryConversion.ArcToBezier(cx, cy, r, startAngleDeg, endAngleDeg, ccw);
+            List<(PointF cp1, PointF cp2, PointF cp3, PointF endPoint)> arcSegments = GeometryConversion.ArcToBezier(cx, cy, r, startAngleDeg, endAngleDeg, ccw);
             
             if (arcSegments.Count == 0)
                 return;
@@ -855,7 +855,7 @@ namespace PartsDesignControl.IO
             PointF p2 = new PointF(x2, y2);
             
             // Get the tangent points and arc segments
-            var result = GeometryConversion.TangentArcToBezier(p0, p1, p2, r);
+            (List<(PointF cp1, PointF cp2, PointF cp3, PointF endPoint)> arcSegments, PointF p1, PointF p2) result = GeometryConversion.TangentArcToBezier(p0, p1, p2, r);
             
             if (result.arcSegments.Count == 0)
             {

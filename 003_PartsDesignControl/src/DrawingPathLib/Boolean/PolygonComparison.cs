@@ -6,6 +6,8 @@ using System.Drawing;
 
 namespace PartsDesignControl.DrawingPathLib.Boolean
 {
+    using Vertex = DrawingPath.Vertex;
+
     public class PolygonComparison
     {
         #region Local Variables

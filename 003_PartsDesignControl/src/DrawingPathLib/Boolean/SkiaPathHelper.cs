@@ -92,7 +92,7 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
         /// <returns>ArrayList of resulting Entity objects</returns>
         public static ArrayList Xor(Entity entity1, Entity entity2, DrawingSettings settings)
         {
-            return PerformOperation(entity1, entity2, settings, SKPathOp.XOR);
+            return PerformOperation(entity1, entity2, settings, SKPathOp.Xor);
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace PartsDesignControl.Command.VariableGeometry.WrapEdge
 			Entity clone,
 			OutlineSpan sourceSpan,
 			WrapEdgeParams parms,
-			float yhTolerance)
+			float yhTolerance = 0.001f)
 		{
 			int n = clone.VertexCount;
 
@@ -73,13 +73,13 @@ namespace PartsDesignControl.Command.VariableGeometry.WrapEdge
 			}
 
 			var assembled = TabAssembler.Assemble(
-				entity:           sourceSpan.Entity,
+				source:           sourceSpan.Entity,
 				span:             sourceSpan,
 				extension:        parms.Extension,
-				innerRadius:      parms.EffectiveInnerRadius,
-				outerRadius:      parms.EffectiveOuterRadius,
+				rInner:           parms.EffectiveInnerRadius,
+				rOuter:           parms.EffectiveOuterRadius,
 				inward:           parms.Inward,
-				yhTolerance:      yhTolerance);
+				tolerance:        yhTolerance);
 
 			// The assembled tab can cross the untouched remainder of the
 			// source polygon, so it is resolved against the source outline

@@ -553,7 +553,7 @@ public static class TabAssembler
     }
 
     public static SKPath AssembleAsSKPath(Entity source, OutlineSpan span, float extension, float rInner, float rOuter,
-                                           bool inward, float tolerance)
+                                           bool inward, float tolerance = 0.001f)
     {
         var result = Assemble(source, span, extension, rInner, rOuter, inward, tolerance);
         var main = new SKPath { FillType = SKPathFillType.Winding };
