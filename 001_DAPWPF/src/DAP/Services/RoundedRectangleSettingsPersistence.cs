@@ -11,7 +11,7 @@ namespace DAP.Services;
 /// </summary>
 public class RoundedRectangleSettingsPersistence
 {
-    private const string CONFIG_FOLDER_NAME = @"ZALRERIO\DAP";
+    private static readonly string CONFIG_FOLDER_NAME = Path.Combine("ZALRERIO", "DAP");
     private const string SETTINGS_FILE_NAME = "rounded-rectangle-settings.json";
 	private readonly string _settingsFilePath;
 	private bool _isInitialized;

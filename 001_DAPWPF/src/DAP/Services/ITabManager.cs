@@ -1,0 +1,9 @@
+namespace DAP.Services
+{
+    /// <summary>
+    /// Manages the drawing tabs of the main window.
+    /// </summary>
+    public interface ITabManager
+    {
+    }
+}

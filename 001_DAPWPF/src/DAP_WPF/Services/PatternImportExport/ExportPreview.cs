@@ -1,0 +1,9 @@
+namespace DAP_WPF.Services.PatternImportExport
+{
+    /// <summary>
+    /// What an export will write.
+    /// </summary>
+    public class ExportPreview
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ZALRERIO.Dto.Models.Requests.TokenRequests
+{
+    public class RefreshTokenForUser
+    {
+    }
+}

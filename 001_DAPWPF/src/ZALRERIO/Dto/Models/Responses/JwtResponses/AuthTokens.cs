@@ -1,0 +1,8 @@
+namespace ZALRERIO.Dto.Models.Responses.JwtResponses
+{
+    public class AuthTokens
+    {
+        public string JWTToken { get; set; }
+        public string RefreshToken { get; set; }
+    }
+}
