@@ -1,6 +1,5 @@
 using System;
 using PartsDesignControl.Command.VariableGeometry;
-using PartsDesignControl.LanguageSupport;
 using PartsDesignControl.Utility;
 
 namespace PartsDesignControl.Operation.VariableGeometry

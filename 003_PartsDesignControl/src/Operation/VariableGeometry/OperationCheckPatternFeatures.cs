@@ -1,4 +1,3 @@
-using PartsDesignControl.UI;
 
 namespace PartsDesignControl.Operation.VariableGeometry
 {

@@ -1,7 +1,6 @@
 using System;
 using PartsDesignControl.Command;
 using PartsDesignControl.Command.VariableGeometry.TrailingEdge;
-using PartsDesignControl.LanguageSupport;
 using ContourLib;
 using PartsDesignControl.Tessellation;
 

@@ -1,6 +1,5 @@
 using PartsDesignControl.Command;
 using PartsDesignControl.Command.VariableGeometry.TrailingEdge;
-using PartsDesignControl.LanguageSupport;
 
 namespace PartsDesignControl.Operation.VariableGeometry
 {

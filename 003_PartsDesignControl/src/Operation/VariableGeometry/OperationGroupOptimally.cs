@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections;
 
 using PartsDesignControl.Command;
-using PartsDesignControl.LanguageSupport;
 
 namespace PartsDesignControl.Operation.VariableGeometry
 {
