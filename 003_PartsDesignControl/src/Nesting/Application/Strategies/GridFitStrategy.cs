@@ -110,7 +110,7 @@ namespace PartsDesignControl.Nesting.Application.Strategies
         {
             foreach (var part in job.Parts)
             {
-                part.FitType = mUseAdvancedGrid ? NestingFitType.AdvancedGrid : NestingFitType.BasicGrid;
+                part.FitType = mUseAdvancedGrid ? NestingFitType.AdvancedGridFit : NestingFitType.GridFit;
             }
 
             base.RegisterParts(job);

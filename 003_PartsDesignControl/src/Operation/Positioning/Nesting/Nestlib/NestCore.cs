@@ -9,7 +9,7 @@ namespace PartsDesignControl.Operation.Positioning.Nesting.Nestlib
         double[] nestedRecArea = new double[4];
         
         [DllImport("n64dll.dll",EntryPoint="NOpenNestLib",CallingConvention=CallingConvention.Cdecl)]
-	    public static extern int NOpenNestLib(string TempDirectory,Bool IfCleanTempDir,FPtrErrorHandler ErrorHandler);
+	    public static extern int NOpenNestLib(string TempDirectory,Bool IfCleanTempDir,FPtrErrorHandlerCB ErrorHandler);
 	
 	    [DllImport("n64dll.dll",EntryPoint="NSetMessage",CallingConvention=CallingConvention.Cdecl)]
 	    public static extern int NSetMessage(int MessageId,NestErrorMessageType MessageType,string MessageString);
