@@ -99,6 +99,11 @@ namespace PartsDesignControl
             int pos = IndexOf(v);
             if (pos < 0)
                 return false;
+            if (v is ControlVertex)
+            {
+                RemoveAt(pos);
+                return true;
+            }
             int count = mItems.Count;
             Vertex prev = pos > 0 ? mItems[pos - 1] : (v.IngressType != VertexType.None && count > 2 ? mItems[count - 1] : null);
             Vertex next = pos < count - 1 ? mItems[pos + 1] : (v.EgressType != VertexType.None && count > 2 ? mItems[0] : null);
@@ -189,9 +194,10 @@ namespace PartsDesignControl
             return mItems.GetEnumerator();
         }
 
+        /// <summary>An outline vertex without types yet (control points never take part in the outline).</summary>
         private static bool IsLoose(Vertex v)
         {
-            return v.IngressType == VertexType.None && v.EgressType == VertexType.None;
+            return !(v is ControlVertex) && v.IngressType == VertexType.None && v.EgressType == VertexType.None;
         }
 
         /// <summary>Gives the open sides between <paramref name="a"/> and the following <paramref name="b"/> a common type.</summary>
