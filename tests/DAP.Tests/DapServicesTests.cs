@@ -84,8 +84,8 @@ namespace DAP.Tests
             using var api = new LocalListener(200, "{\"jwtToken\":\"J1\",\"refreshToken\":\"R1\"}");
             var (client, _) = TokenClient(api);
 
-            var tokens = (await client.RefreshTokensAsync(new RefreshTokenForUser())).Content;
-            Assert.Equal("POST /api/token/refreshUserToken {}", api.Request + " " + api.Body);
+            var tokens = (await client.RefreshTokensAsync(new RefreshTokenForUser { RefreshToken = "R0" })).Content;
+            Assert.Equal("POST /api/token/refreshUserToken {\"refreshToken\":\"R0\"}", api.Request + " " + api.Body);
             Assert.Equal(("J1", "R1"), (tokens.JWTToken, tokens.RefreshToken));
         }
 

@@ -2,5 +2,6 @@ namespace ZALRERIO.Dto.Models.Requests.TokenRequests
 {
     public class RefreshTokenForUser
     {
+        public string RefreshToken { get; set; }
     }
 }
