@@ -272,6 +272,8 @@ namespace DAP_WPF
         /// </summary>
         private void StatusSystem_Click(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+            DebugDialog.Visibility = System.Windows.Visibility.Visible;
+            UpdateTelemetryTab();
         }
 
         /// <summary>
@@ -279,6 +281,7 @@ namespace DAP_WPF
         /// </summary>
         private void DebugPanelClose_Click(object sender, System.Windows.RoutedEventArgs e)
         {
+            CloseDebugDialog();
         }
 
         /// <summary>
@@ -458,10 +461,12 @@ namespace DAP_WPF
         /// </summary>
         private void DebugOverlay_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+            CloseDebugDialog();
         }
 
         private void CloseDebugDialog()
         {
+            DebugDialog.Visibility = System.Windows.Visibility.Collapsed;
         }
 
         #endregion

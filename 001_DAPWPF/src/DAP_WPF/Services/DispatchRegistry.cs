@@ -2,11 +2,9 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Windows;
 using DAP.Localization;
-using DAP_WPF.Auth;
 using DAP_WPF.Services.WpfDispatchers;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Web.WebView2.Core;
-using ZALRERIO.Api.DAP.Core;
 using ZALRERIO.Telemetry;
 
 namespace DAP_WPF.Services;

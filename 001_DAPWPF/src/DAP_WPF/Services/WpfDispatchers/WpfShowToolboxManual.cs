@@ -1,0 +1,16 @@
+using Microsoft.Web.WebView2.Core;
+using WhiteLabeling;
+
+namespace DAP_WPF.Services.WpfDispatchers;
+
+/// <summary>
+/// "toolboxmanual/{url}": opens the toolbox manual in the browser.
+/// </summary>
+public class WpfShowToolboxManual : IWebDispatchable
+{
+    public Task DispatchAsync(object[] parameters, CoreWebView2 webView2, MainWindow mainWindow, IServiceProvider serviceProvider)
+    {
+        WpfDispatchHelper.OpenInBrowser(WpfDispatchHelper.GetUrl(parameters, WhiteLabelHelper.Url));
+        return Task.CompletedTask;
+    }
+}
