@@ -1,6 +1,5 @@
 using System;
 using PartsDesignControl.Command;
-using PartsDesignControl.LanguageSupport;
 using PartsDesignControl.Command.VariableGeometry;
 using System.Collections;
 using System.Drawing;

@@ -1,17 +1,6 @@
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Windows.Forms;
-using netDxf;
-using PartsDesignControl.BSerial;
-using PartsDesignControl.Dialogs;
-using PartsDesignControl.Drivers;
-using PartsDesignControl.Event;
-using PartsDesignControl.Magnet;
-using PartsDesignControl.Serializers;
-using PartsDesignControl.SharedComponents;
-using PartsDesignControl.Utilities;
-using PartsDesignControl.Dialogs.Customize;
-using PartsDesignControl.PartsDesigner;
 
 // ReSharper disable LocalizableElement
 namespace PartsDesignControl.Operation.VariableGeometry
