@@ -1,5 +1,4 @@
 using PartsDesignControl.Command;
-using static netDxf.Entities.HatchBoundaryPath;
 using System.Collections;
 
 namespace PartsDesignControl.Operation.IO

@@ -1,6 +1,5 @@
 using PartsDesignControl.IO;
 using System.Security.Cryptography;
-using PartsDesignControl.Dialog;
 
 namespace PartsDesignControl.Operation.IO
 {

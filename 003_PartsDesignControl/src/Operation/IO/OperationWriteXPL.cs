@@ -1,5 +1,5 @@
 using System.Diagnostics;
-using static PartsDesignControl.Operation.Delete;
+using System.Collections;
 
 namespace PartsDesignControl.Operation.IO
 {
