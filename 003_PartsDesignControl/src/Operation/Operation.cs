@@ -15,6 +15,15 @@ namespace PartsDesignControl.Operation
             OneTimeOperationError
         }
 
+        /// <summary>Thrown by Execute when the arguments it needs are missing.</summary>
+        public class InvalidOperationParametersException : OperationException
+        {
+            public InvalidOperationParametersException()
+                : base("InvalidOperationParameters", "The operation was not given the parameters it needs.")
+            {
+            }
+        }
+
         public Operation() { }
 
         public abstract Operation NewInstance();

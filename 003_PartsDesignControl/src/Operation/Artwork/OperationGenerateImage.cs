@@ -1,12 +1,12 @@
 namespace PartsDesignControl.Operation.Artwork;
 
-using PartsDesignControl.Command;
+using global::PartsDesignControl.Command;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
-using PartsDesignControl;
-using PartsDesignControl.Operation;
+using global::PartsDesignControl;
+using global::PartsDesignControl.Operation;
 
 public class OperationGenerateImage : Operation
 {

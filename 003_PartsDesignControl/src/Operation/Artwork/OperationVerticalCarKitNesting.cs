@@ -1,9 +1,9 @@
 namespace PartsDesignControl.Operation.Artwork;
 
-using PartsDesignControl.Operation;
-using PartsDesignControl.Operation.DrawingPathOperations;
-using PartsDesignControl.Command;
-using PartsDesignControl.DrawingPathLib.Boolean;
+using global::PartsDesignControl.Operation;
+using global::PartsDesignControl.Operation.DrawingPathOperations;
+using global::PartsDesignControl.Command;
+using global::PartsDesignControl.DrawingPathLib.Boolean;
 using System.Collections;
 using System.Diagnostics;
 using System.Drawing;

@@ -1,5 +1,4 @@
 using System.Collections;
-using static PartsDesignControl.Operation.Delete;
 
 namespace PartsDesignControl.Operation.IO
 {

@@ -148,7 +148,7 @@ namespace PartsDesignControl.Operation.VertexOps
                 if (mEntity1 != null && mEntity2 != null)
                 {
                     var results = global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(mEntity2, mEntity1, mDrawingSettings);
-                    foreach (var entity in results)
+                    foreach (Entity entity in results)
                     {
                         var drawingPath = EntityToDrawingPath(entity);
                         if (drawingPath != null)
@@ -166,7 +166,7 @@ namespace PartsDesignControl.Operation.VertexOps
                 {
                     if (mEntity2 != null)
                     {
-                        foreach (var res in mPaths.Subtractions)
+                        foreach (PolygonMergeResult.ComparisonResult res in mPaths.Subtractions)
                         {
                             foreach (DrawingPathObject subtraction in res.Parents)
                             {
@@ -188,7 +188,7 @@ namespace PartsDesignControl.Operation.VertexOps
                 if (mEntity1 != null && mEntity2 != null)
                 {
                     var results = global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(mEntity1, mEntity2, mDrawingSettings);
-                    foreach (var entity in results)
+                    foreach (Entity entity in results)
                     {
                         var drawingPath = EntityToDrawingPath(entity);
                         if (drawingPath != null)
@@ -206,7 +206,7 @@ namespace PartsDesignControl.Operation.VertexOps
                 {
                     if (mEntity1 != null)
                     {
-                        foreach (var res in mPaths.Subtractions)
+                        foreach (PolygonMergeResult.ComparisonResult res in mPaths.Subtractions)
                         {
                             foreach (DrawingPathObject subtraction in res.Parents)
                             {
@@ -229,7 +229,7 @@ namespace PartsDesignControl.Operation.VertexOps
                 if (mEntity1 != null && mEntity2 != null)
                 {
                     var results = global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Intersection(mEntity1, mEntity2, mDrawingSettings);
-                    foreach (var entity in results)
+                    foreach (Entity entity in results)
                     {
                         var drawingPath = EntityToDrawingPath(entity);
                         if (drawingPath != null)
@@ -243,7 +243,7 @@ namespace PartsDesignControl.Operation.VertexOps
 
                 if (mPathsInDrawing.Count == 0)
                 {
-                    foreach (var res in mPaths.Intersections)
+                    foreach (PolygonMergeResult.ComparisonResult res in mPaths.Intersections)
                     {
                         DrawingPathWrapper wrapper = new DrawingPathWrapper(res.DrawingPath);
                         mPathsInDrawing.Add(wrapper);
@@ -258,7 +258,7 @@ namespace PartsDesignControl.Operation.VertexOps
                 if (mEntity1 != null && mEntity2 != null)
                 {
                     var results = global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Union(mEntity1, mEntity2, mDrawingSettings);
-                    foreach (var entity in results)
+                    foreach (Entity entity in results)
                     {
                         var drawingPath = EntityToDrawingPath(entity);
                         if (drawingPath != null)

@@ -1,7 +1,7 @@
 namespace PartsDesignControl.Operation.VertexOps;
 
-using PartsDesignControl.Command.VariableGeometry;
-using PartsDesignControl.Operation.Positioning;
+using global::PartsDesignControl.Command.VariableGeometry;
+using global::PartsDesignControl.Operation.Positioning;
 using System;
 using System.Collections.Generic;
 
