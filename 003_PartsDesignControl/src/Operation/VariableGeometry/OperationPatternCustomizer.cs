@@ -233,7 +233,7 @@ namespace PartsDesignControl.Operation.VariableGeometry
         {
             foreach (DrawingItem di in GetWorld())
             {
-                if (di is Entity top && HasCurveHoodBoundary(top))
+                if (di is Entity top && !top.GuideEntity && HasCurveHoodBoundary(top))
                 {
                     TrailingEdgeSubtractionCommand.MergeNearCoincidentCurveHoodVertices(top, null);
                     TrailingEdgeSubtractionCommand.FilletCutLineCorners(top, radius, null);
@@ -242,7 +242,7 @@ namespace PartsDesignControl.Operation.VariableGeometry
                 {
                     foreach (DrawingItem gdi in grp.GetEditables())
                     {
-                        if (gdi is Entity ent && HasCurveHoodBoundary(ent))
+                        if (gdi is Entity ent && !ent.GuideEntity && HasCurveHoodBoundary(ent))
                         {
                             TrailingEdgeSubtractionCommand.MergeNearCoincidentCurveHoodVertices(ent, null);
                             TrailingEdgeSubtractionCommand.FilletCutLineCorners(ent, radius, null);

@@ -63,7 +63,7 @@ namespace PartsDesignControl.Operation.VariableGeometry
             if (mMajor != null && mMinor != null)
             {
                 var dsm = new Command.VariableGeometry.DrawingPathContourSubtractor(m, mMajor);
-                dsm.AddAdditionalEntity(mMinor);
+                dsm.AddSubtractionEntity(mMinor);
                 dsm.SubtractEntity();
                 GetWorld().Remove(mMajor);
                 GetWorld().Remove(mMinor);

@@ -61,7 +61,7 @@ namespace PartsDesignControl.Command.VariableGeometry.TrailingEdge
 				foreach (DrawingItem editable in worldItem.GetEditables())
 				{
 					Entity entity = editable as Entity;
-					if (entity != null)
+					if (entity != null && !entity.GuideEntity)
 					{
 						MasterCurveEntitySegment curveHoodSegment = null;
 						foreach (EntitySegment segment in entity.GetSegments())
@@ -244,7 +244,7 @@ namespace PartsDesignControl.Command.VariableGeometry.TrailingEdge
 							{
 								Entity currentEntity = d as Entity;
 
-								if (currentEntity != null && !usedEntities.Contains(currentEntity))
+								if (currentEntity != null && !currentEntity.GuideEntity && !usedEntities.Contains(currentEntity))
 								{
 									RectangleF subtractBounds = translatedSubtractionEntity.GetBoundingRectangle(true);
 									RectangleF targetBounds = currentEntity.GetBoundingRectangle(true);
