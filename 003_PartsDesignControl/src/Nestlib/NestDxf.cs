@@ -153,7 +153,7 @@ public class RemApi
 	public static extern int NSetRemnantMaxHeightLengthRatio(double maxHeightLengthRatio);
 
 	[DllImport("n64dll.dll", CallingConvention = CallingConvention.Cdecl)]
-	public static extern int NSetRemnantEdgeConstraints(EdgeConstraint edgeConstraintType, double firstEdgeLength, double secondEdgeLength);
+	public static extern int NSetRemnantEdgeConstraints(RemnantConstraintType edgeConstraintType, double firstEdgeLength, double secondEdgeLength);
 
 	[DllImport("n64dll.dll", CallingConvention = CallingConvention.Cdecl)]
 	public static extern int NEndRemnantSheet();
