@@ -9,75 +9,15 @@ using Xunit;
 
 namespace DAP.Tests
 {
+    [Collection(ControlTests.Window)]
     public class DocumentModelTests
     {
-        /// <summary>The few settings the document model reads; the control (issue 5) is the real host.</summary>
-        private sealed class Settings : DrawingSettings
-        {
-            public Drawing Drawing;
-            public PositionTransformMode Mode = PositionTransformMode.Entity;
-            private readonly Colorizer mColorizer = new Colorizer(null);
-            public float GetZoom() => 1f;
-            public float GetVertexSize() => 0.1f;
-            public float GetLineWidth() => 0.01f;
-            public Drawing GetDrawing() => Drawing;
-            public Colorizer GetColorizer() => mColorizer;
-            public PositionTransformMode GetArtworkLayoutMode() => Mode;
-            public void SetArtworkLayoutMode(PositionTransformMode mode) => Mode = mode;
-            public bool IsDrawingMode(DrawingModes m) => false;
-            public void FireDrawingChanged() { }
-            public void SetZoom(float zoom) => throw new NotSupportedException();
-            public string LookupCoverage(int Id) => throw new NotSupportedException();
-            public Coverage GetCoverage(int Id) => throw new NotSupportedException();
-            public VertexType GetWrapDirection() => throw new NotSupportedException();
-            public PointF GetRulerOffset() => throw new NotSupportedException();
-            public CurveStyles GetCurveStyle() => throw new NotSupportedException();
-            public SnapGrid GetGrid() => throw new NotSupportedException();
-            public RectangleF GetCanvas() => throw new NotSupportedException();
-            public RectangleF GetWindowSize() => throw new NotSupportedException();
-            public float GetScrollBarOffset() => throw new NotSupportedException();
-            public void SetZoomedIn(bool value) => throw new NotSupportedException();
-            public bool GetZoomedIn() => throw new NotSupportedException();
-            public void SetPerimeter(decimal value) => throw new NotSupportedException();
-            public decimal GetPerimeter() => throw new NotSupportedException();
-            public void SetWrapEdgeLength(decimal value) => throw new NotSupportedException();
-            public decimal GetWrapEdgeLength() => throw new NotSupportedException();
-            public void SetCameraPoint(PointF c) => throw new NotSupportedException();
-            public PointF GetCameraPoint() => throw new NotSupportedException();
-            public PointF GetCenter() => throw new NotSupportedException();
-            public Selection GetClipboardBuffer() => throw new NotSupportedException();
-            public void SetClipboardBuffer(Selection s) => throw new NotSupportedException();
-            public void Invalidate() => throw new NotSupportedException();
-            public void Execute(string Op, params object[] args) => throw new NotSupportedException();
-            public void ExecuteAsync(string op, params object[] args) => throw new NotSupportedException();
-            public float GetNudgeIncrement() => throw new NotSupportedException();
-            public void SetCurrentTool(string tool) => throw new NotSupportedException();
-            public void SetToPreviousTool() => throw new NotSupportedException();
-            public string GetCurrentTool() => throw new NotSupportedException();
-            public void NotifyUser(string message, bool isCritical) => throw new NotSupportedException();
-            public void SetDrawingMode(DrawingModes m) => throw new NotSupportedException();
-            public void SetDrawingModes(params DrawingModes[] modes) => throw new NotSupportedException();
-            public void UnSetDrawingMode(DrawingModes m) => throw new NotSupportedException();
-            public void UnSetDrawingModes(params DrawingModes[] modes) => throw new NotSupportedException();
-            public void ToggleDrawingMode(DrawingModes m) => throw new NotSupportedException();
-            public void ChangeDrawingModeState(DrawingModes m, bool state) => throw new NotSupportedException();
-            public void RegisterDrawingItem(string name, DrawingItem di) => throw new NotSupportedException();
-            public void UnregisterDrawingItem(string name) => throw new NotSupportedException();
-            public DrawingItem GetRegisteredDrawingItem(string name) => throw new NotSupportedException();
-            public void SetUnnestedItemsBounds(RectangleF bounds) => throw new NotSupportedException();
-            public void ClearUnnestedItemsBounds() => throw new NotSupportedException();
-            public RectangleF GetUnnestedItemsBounds() => throw new NotSupportedException();
-            public string GetEntityFallbackLabel(Entity e) => throw new NotSupportedException();
-            public string GetEntityGroupLabel(Entity e) => throw new NotSupportedException();
-        }
-
-        private readonly Settings mSettings = new Settings();
+        private readonly PartsDesignControl.PartsDesignControl mSettings = new PartsDesignControl.PartsDesignControl();
         private readonly Drawing mDrawing;
 
         public DocumentModelTests()
         {
-            mDrawing = new Drawing(mSettings);
-            mSettings.Drawing = mDrawing;
+            mDrawing = mSettings.GetDrawing();
         }
 
         /// <summary>A w x h rectangle with its lower left corner at (x, y), built as "Show Sheet Size" builds one.</summary>
