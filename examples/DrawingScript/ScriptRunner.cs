@@ -16,7 +16,8 @@ namespace DrawingScript
     /// and lines starting with # are skipped (README, "The drawing control"):
     ///   Operation Name | type value | ...   Execute(name, args), each argument typed as the operation reads it:
     ///                                       string, int, uint, float, double, decimal, bool, point x,y, font family,
-    ///                                       or the name of an enum of the control (DrawingModes EditMode)
+    ///                                       token (a CancellationToken, as Import File takes), or the name of an
+    ///                                       enum of the control (DrawingModes EditMode)
     ///   tool Operation Name                 SetCurrentTool(name)
     ///   previous                            SetToPreviousTool()
     ///   async Operation Name | ...          ExecuteAsync(name, args), waiting until it has ended
@@ -114,6 +115,7 @@ namespace DrawingScript
                     string[] xy = value.Split(',');
                     return new PointF(float.Parse(xy[0], c), float.Parse(xy[1], c));
                 case "font": return new FontFamily(value);
+                case "token": return CancellationToken.None;
             }
             Type type = typeof(PartsDesignControl.PartsDesignControl).Assembly.GetTypes().FirstOrDefault(t => t.IsEnum && t.Name == tv[0]);
             if (type == null)

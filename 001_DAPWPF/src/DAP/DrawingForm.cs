@@ -1,5 +1,7 @@
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
+using PartsDesignControl.Operation.IO;
 
 namespace DAP
 {
@@ -22,6 +24,24 @@ namespace DAP
         public PartsDesignControl.PartsDesignControl GetDesignControl()
         {
             return mDesignControl;
+        }
+
+        /// <summary>
+        /// Reads the pattern's XPL bytes into the drawing, fits the view to it and titles the window; false when the
+        /// bytes are no XPL drawing.
+        /// </summary>
+        public bool LoadPattern(byte[] xpl, string title)
+        {
+            OperationReadXPL reader = new OperationReadXPL();
+            reader.Initialize(new PartsDesignControl.MouseDragInfo(), mDesignControl, mDesignControl.GetDrawing());
+            using (BinaryReader r = new BinaryReader(new MemoryStream(xpl)))
+            {
+                if (reader.ReadDrawing(r, 1.0f, false, false) != PartsDesignControl.Operation.Operation.OperationType.OneTimeOperation)
+                    return false;
+            }
+            mDesignControl.Execute("Zoom Extents");
+            Text = title;
+            return true;
         }
     }
 }
