@@ -1,3 +1,4 @@
+using PartsDesignControl.Command;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -58,6 +59,10 @@ namespace PartsDesignControl.Operation
         public override void KeyUp(DrawingSettings settings, Drawing m, Keys k) { mOperation.KeyUp(settings, m, k); }
 
         public override object AdditionalInput(params object[] args) { return mOperation.AdditionalInput(args); }
+
+        public override void OnReactivate() { mOperation.OnReactivate(); }
+
+        public override void HistoryNotify(ICommand c, HistoryEventArgs.HistoryType h) { mOperation.HistoryNotify(c, h); }
 
         public override bool WantsArrowKeysForRotation() { return mOperation.WantsArrowKeysForRotation(); }
 
