@@ -114,7 +114,7 @@ namespace PartsDesignControl
         {
             float zoom = d.GetZoom() > 0 ? d.GetZoom() : 1f;
             float offset = 2 * GetTolerance();
-            using (System.Drawing.Font font = new System.Drawing.Font("Arial", 10f / (zoom * PartsDesignControl.ScreenToWorldFactor)))
+            using (System.Drawing.Font font = new System.Drawing.Font("Arial", 10f / zoom))
             using (SolidBrush brush = new SolidBrush(d.GetColorizer()?.GetMeasureLineTextColor() ?? Color.Black))
             {
                 GraphicsState state = g.Save();

@@ -29,7 +29,7 @@ namespace PartsDesignControl.DrawingItems
         public override void Draw(DrawingSettings d, Graphics g, DrawMode m)
         {
             float zoom = d.GetZoom() > 0 ? d.GetZoom() : 1f;
-            float size = (d.GetColorizer()?.GetCoverageLabelFontSize() ?? 10) / (zoom * global::PartsDesignControl.PartsDesignControl.ScreenToWorldFactor);
+            float size = (d.GetColorizer()?.GetCoverageLabelFontSize() ?? 10) / zoom;
             using (System.Drawing.Font font = new System.Drawing.Font("Arial", size))
             using (SolidBrush brush = new SolidBrush(d.GetColorizer()?.GetCoverageLabelColor() ?? Color.Blue))
             {
