@@ -499,7 +499,7 @@ namespace PartsDesignControl.Command.VariableGeometry
                             double signedArea = ComputeSignedArea(polygon);
                             double absArea = Math.Abs(signedArea);
 
-                            if (signedArea > 0 && absArea > maxArea)
+                            if (absArea > maxArea)
                             {
                                 maxArea = absArea;
                                 bestContour?.Dispose();

@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using PartsDesignControl;
+using PartsDesignControl.Command;
+using PartsDesignControl.Command.VariableGeometry;
+using PartsDesignControl.Command.VariableGeometry.WrapEdge;
+using PartsDesignControl.Operation.VertexOps;
+using Xunit;
+using static DAP.Tests.ControlTests;
+
+namespace DAP.Tests
+{
+    /// <summary>
+    /// Pattern customisation (cut-down, hood arc, visor, bumper, wrap edge, carving, precise scale) and the edit commands
+    /// DAP's ribbon runs through "Execute Command", on a drawing window's control as the example drives it.
+    /// </summary>
+    [Collection(Window)]
+    public class PatternCustomisationTests
+    {
+        /// <summary>A w x h rectangle from (x, y), in the drawing as an opened pattern brings it: edges left, top, right, bottom marked by <paramref name="marks"/> (null: a line).</summary>
+        private static Entity Rect(DrawingForm form, float x, float y, float w, float h, params VertexType[] marks)
+        {
+            PartsDesignControl.PartsDesignControl control = form.GetDesignControl();
+            Entity e = new Entity(control);
+            foreach (PointF p in new[] { new PointF(x, y), new PointF(x, y + h), new PointF(x + w, y + h), new PointF(x + w, y) })
+                e.AddVertex(new Vertex(e, p.X, p.Y));
+            e.Loop();
+            for (int i = 0; i < marks.Length; i++)
+                if (marks[i] != null)
+                    (e.GetVertexAtPosition(i).EgressType, e.GetVertexAtPosition((i + 1) % 4).IngressType) = (marks[i], marks[i]);
+            control.GetDrawing().Add(e);
+            control.GetDrawing().AddEditable(e);
+            return e;
+        }
+
+        /// <summary>The drawing's items front to back: vertex and curve counts ("g" a guide, "o" open) and bounds, groups in brackets.</summary>
+        private static string Shapes(DrawingForm form) => string.Join(" ", form.GetDesignControl().GetDrawing().DrawingItems.Select(Shape));
+
+        private static string Shape(DrawingItem di)
+        {
+            if (di is Group g)
+                return "[" + string.Join(" ", g.GetEditables().Select(Shape)) + "]";
+            if (!(di is Entity e))
+                return di.GetType().Name;
+            RectangleF r = e.GetBoundingRectangle(true);
+            int curves = Enumerable.Range(0, e.VertexCount).Count(i => e.GetVertexAtPosition(i).EgressType.IsCurve);
+            return FormattableString.Invariant($"{(e.GuideEntity ? "g" : "")}{e.VertexCount}v{curves}c{(e.IsClosed() ? "" : "o")}({r.X:0.##},{r.Y:0.##},{r.Width:0.##},{r.Height:0.##})");
+        }
+
+        [Fact]
+        public void CustomizePatternCutsArcsRoundsAndWrapsAsOneUndo()
+        {
+            using (DrawingForm form = Open())
+            {
+                Rect(form, 0, 0, 20, 10, null, VertexType.CurveHood, VertexType.LineOutward);
+                string before = Shapes(form);
+                Run(form, "Customize Pattern | float 1 | float 2 | float 0.5 | int 0 | bool true | float 0.25");
+                Entity part = Entities(form).Single(e => !e.GuideEntity);
+                Assert.Equal("g4v1c(0,0,20,10)", Shape(Entities(form).Single(e => e.GuideEntity)));
+                // Cut 1.02 below the hood mark, then an arc 2.02 deep under that, the corners rounded, the right edge wrapped 0.5 out.
+                Assert.Equal(new[] { false, false, true, true, false }, new[] { new PointF(10, 9.2f), new PointF(10, 7.1f), new PointF(10, 6.8f), new PointF(20.4f, 5), new PointF(0.03f, 8.95f) }.Select(part.IsInComplexPolygon));
+                Run(form, "undo");
+                Assert.Equal(before, Shapes(form));
+            }
+        }
+
+        [Theory]
+        [InlineData("Cut Down | float 2", 8.1f, 7.9f)]
+        [InlineData("Arc Trailing Edge", 5.1f, 4.9f)]
+        public void TrailingEdgeIsCutUnderTheHoodMark(string line, float cut, float kept)
+        {
+            using (DrawingForm form = Open())
+            {
+                Rect(form, 0, 0, 20, 10, null, VertexType.CurveHood);
+                string before = Shapes(form);
+                Run(form, line);
+                Assert.False(Entities(form).Single().IsInComplexPolygon(new PointF(10, cut)));
+                Assert.True(Entities(form).Single().IsInComplexPolygon(new PointF(10, kept)));
+                Run(form, "undo");
+                Assert.Equal(before, Shapes(form));
+            }
+        }
+
+        [Fact]
+        public void BumperCutterTrimsTheClickedBumperToItsCutLines()
+        {
+            using (DrawingForm form = Open())
+            {
+                form.GetDesignControl().SetCoverages(new[] { new Coverage(7, "Front Bumper", "FB") });
+                Rect(form, 0, 0, 10, 4).CoverageId = 7;
+                Run(form, "tool Bumper Cutter", "mouse down 5 2", "mouse up 5 2", "mouse move 2 2", "mouse down 2 2", "mouse up 2 2", "mouse move 2.5 2", "mouse down 2.5 2", "mouse up 2.5 2");
+                // The two mirrored cut lines at x = 2 and 8, bowed in 0.5 by the last move: what lies outside them is cut away.
+                Assert.Equal("6v6c(2.09,0,5.82,4)", Shapes(form));
+                Run(form, "undo");
+                Assert.Equal("4v0c(0,0,10,4)", Shapes(form));
+            }
+        }
+
+        [Fact]
+        public void WrapEdgeWrapsTheMarkedSegmentsWithAPreview()
+        {
+            using (DrawingForm form = Open())
+            {
+                PartsDesignControl.PartsDesignControl control = form.GetDesignControl();
+                Rect(form, 0, 0, 10, 4, null, VertexType.LineOutward);
+                Entity hood = Rect(form, 20, 0, 10, 4, null, VertexType.CurveHood);
+                control.GetDrawing().GetSelection().Add(hood.GetSegments().Cast<EntitySegment>().ElementAt(1).GetSelectionItem(), true);
+                Run(form, "tool Wrap Edge");
+                Assert.Equal(0, control.GetDrawing().GetSelection().Count());
+                OutlineSpan run = WrapEdgeSelectionGrouper.GroupIntoRuns(WrapEdgeMarkedSegmentScanner.FindMarkedSegments(control.GetDrawing())).Single();
+                WrapEdgeCommand wrap = new WrapEdgeCommand(control.GetDrawing(), control, run, new WrapEdgeParams { Extension = 1, FilletRadius = 0.25f });
+                RectangleF preview = wrap.BuildPreviewTabPath().GetBounds();
+                control.Execute("Execute Command", wrap);
+                Assert.Equal("10v7c(0,0,10,5) 4v1c(20,0,10,4)", Shapes(form));
+                AssertBounds(0, 0, 10, 5, preview);
+                Run(form, "undo");
+                Assert.Equal("4v0c(0,0,10,4) 4v1c(20,0,10,4)", Shapes(form));
+            }
+        }
+
+        [Fact]
+        public void CarveDrawingCutsTheSelectionIntoStrips()
+        {
+            using (DrawingForm form = Open())
+            {
+                Rect(form, 0, 0, 10, 4);
+                Run(form, "Select All", "Carve Drawing");
+                List<Entity> pieces = Entities(form);
+                Assert.Equal(new[] { 0f, 0.5f, 3.5f, 6.5f, 9.5f }, pieces.Select(p => p.GetBoundingRectangle().Left).Distinct().OrderBy(x => x));
+                Assert.All(pieces, p => Assert.True(p.GetBoundingRectangle().Width <= 3.001f));
+            }
+        }
+
+        [Fact]
+        public void SubtractorTakesTheSecondClickedEntityOutOfTheFirst()
+        {
+            using (DrawingForm form = Open())
+            {
+                Rect(form, 0, 0, 10, 4);
+                Rect(form, 8, 1, 4, 2);
+                Run(form, "tool Subtractor", "mouse down 1 2", "mouse up 1 2", "mouse down 11 2", "mouse up 11 2");
+                Assert.Equal("8v0c(0,0,10,4)", Shapes(form));
+                Assert.False(Entities(form).Single().IsInComplexPolygon(new PointF(9, 2)));
+            }
+        }
+
+        [Fact]
+        public void PreciseScaleGrowsTheSelectionAndKeepsAGuide()
+        {
+            using (DrawingForm form = Open())
+            {
+                Rect(form, 0, 0, 10, 4);
+                Run(form, "Select All", "Scale | double 1 | string IN | bool false");
+                Assert.Equal("g4v0c(0,0,10,4) 4v4c(-1,-1,12,6)", Shapes(form));
+                Run(form, "undo");
+                Assert.Equal("g4v0c(0,0,10,4) 4v0c(0,0,10,4)", Shapes(form));
+            }
+        }
+
+        private static Drawing D(DrawingForm f) => f.GetDesignControl().GetDrawing();
+
+        private static Selection Select(params DrawingItem[] items)
+        {
+            Selection s = new Selection();
+            foreach (DrawingItem i in items)
+                s.Add(i.GetSelectionItem(), true);
+            return s;
+        }
+
+        private static Group GroupOf(DrawingForm f, params Entity[] entities)
+        {
+            Group g = new Group(Select(entities));
+            foreach (Entity e in entities)
+                D(f).Remove(e);
+            D(f).Add(g);
+            return g;
+        }
+
+        private static Entity Designer(DrawingForm f, Entity e)
+        {
+            f.GetDesignControl().SetDrawingMode(DrawingModes.IsDesigner);
+            return e;
+        }
+
+        /// <summary>The ribbon's commands without an operation of their own, each on a 10 x 4 rectangle unless it says otherwise, and what they leave.</summary>
+        public static IEnumerable<object[]> RibbonCommands() => new (Func<DrawingForm, ICommand>, string)[]
+        {
+            (f => new SplitEntityCommand(D(f), f.GetDesignControl(), Rect(f, 0, 0, 10, 4), new PointF(5, -1), new PointF(5, 5)), "4v0c(-0.4,0,5,4) 4v0c(5.4,0,5,4)"),
+            (f => new SplitEntityCommand(D(f), f.GetDesignControl(), Rect(f, 0, 0, 10, 4), new PointF(-1, 2), new PointF(11, 2), true, 1, 0.3f), "6v6c(0,-0.4,10,2.5) 6v6c(0,2.59,10,1.81)"),
+            (f => new FilletCornerCommand(D(f), Select(Rect(f, 0, 0, 10, 4)), f.GetDesignControl(), 0.5f, new List<int> { 1 }), "5v3c(0,0,10,4)"),
+            (f => new FilletSegmentCommand(D(f), Rect(f, 0, 0, 10, 4), f.GetDesignControl(), 1, new PointF(9, 3), 1, 0.9f, new PointF(9, 4), 2, 0.25f, new PointF(10, 3)), "5v3c(0,0,10,4)"),
+            (f => { Entity e = Rect(f, 0, 0, 10, 4); SmartCurveV2Command curves = new SmartCurveV2Command(new System.Collections.ArrayList(e.GetSegments().Cast<EntitySegment>().Select(s => s.GetSelectionItem()).ToList()), Select(e), D(f), f.GetDesignControl()); curves.Execute(); return new RadiusSelectionEdgesCommand(D(f), Select(curves.GetNewEntity()), f.GetDesignControl()); }, "8v8c(0,0,10,4)"),
+            (f => { Entity e = Rect(f, 0, 0, 10, 4); Rect(f, 1, 1, 2, 2); return new ZorderArrangeCommand(D(f), ZorderArrangeCommand.ZorderArrangeType.SendToBack, e); }, "4v0c(1,1,2,2) 4v0c(0,0,10,4)"),
+            (f => new TransformMatrixCommand(Select(Rect(f, 0, 0, 10, 4)), 2, 3, 90), "4v0c(-2,3,4,10)"),
+            (f => new DeleteVertexCommand(D(f), f.GetDesignControl(), new System.Collections.ArrayList { Rect(f, 0, 0, 10, 4).GetVertexAtPosition(1) }, false), "3v0c(0,0,10,4)"),
+            (f => new DeleteVertexCommand(D(f), f.GetDesignControl(), new System.Collections.ArrayList { Designer(f, Rect(f, 0, 0, 10, 4)).GetVertexAtPosition(1) }, false), "3v0co(0,0,10,4)"),
+            (f => new DeleteSegmentCommand(D(f), f.GetDesignControl(), Rect(f, 0, 0, 10, 4).GetSegments().Cast<EntitySegment>().ElementAt(1)), "2v0c(0,0,10,0)"),
+            (f => new DeleteSegmentCommand(D(f), f.GetDesignControl(), Designer(f, Rect(f, 0, 0, 10, 4)).GetSegments().Cast<EntitySegment>().ElementAt(1)), "4v0co(0,0,10,4)"),
+            (f => new SmartCurveV2Command(new System.Collections.ArrayList(Rect(f, 0, 0, 10, 4).GetSegments().Cast<EntitySegment>().Select(s => s.GetSelectionItem()).ToList()), Select(Entities(f)[0]), D(f), f.GetDesignControl()), "4v4c(0,0,10,4)"),
+            (f => new RegroupSplitSidesCommand(D(f), GroupOf(f, Rect(f, 0, 0, 4, 4), Rect(f, 6, 0, 4, 4), Rect(f, 0, 6, 4, 4)), new PointF(5, 5), new PointF(1, 0)), "[4v0c(0,0,4,4) 4v0c(0,6,4,4)] 4v0c(6,0,4,4)"),
+            (f => { UnGroupCommand c = new UnGroupCommand(D(f), f.GetDesignControl()); c.AddGrouping(GroupOf(f, Rect(f, 0, 0, 4, 4), Rect(f, 6, 0, 4, 4))); return c; }, "4v0c(0,0,4,4) g4v0c(0,0,4,4) 4v0c(6,0,4,4) g4v0c(6,0,4,4)"),
+            (f => new TranslateEntityCommand(Rect(f, 0, 0, 10, 4), new PointF(1, 2)), "4v0c(1,2,10,4)"),
+            (f => { D(f).GetSelection().Add(Rect(f, 0, 0, 10, 4).GetSelectionItem(), true); return new CutSelectionCommand(D(f), f.GetDesignControl()); }, ""),
+            (f => { Entity e = Rect(f, 0, 0, 3, 4); e.GetVertexAtPosition(3).EgressType = e.GetVertexAtPosition(0).IngressType = VertexType.None; return new CopyAndFlipCommand(D(f), f.GetDesignControl(), Select(e), 0); }, "4v0co(0,0,3,4) 4v0co(-3,0,3,4)"),
+        }.Select(c => new object[] { c.Item1, c.Item2 });
+
+        [Theory]
+        [MemberData(nameof(RibbonCommands))]
+        public void RibbonCommandsChangeTheGeometryAsComputedAndUndo(Func<DrawingForm, ICommand> make, string after)
+        {
+            using (DrawingForm form = Open())
+            {
+                ICommand command = make(form);
+                string before = Shapes(form);
+                form.GetDesignControl().Execute("Execute Command", command);
+                Assert.Equal(after, Shapes(form));
+                Run(form, "undo");
+                Assert.Equal(before, Shapes(form));
+            }
+        }
+    }
+}
