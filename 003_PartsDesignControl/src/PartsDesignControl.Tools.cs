@@ -132,6 +132,15 @@ namespace PartsDesignControl
             return mCurrentTool?.GetName();
         }
 
+        /// <summary>The current tool itself, unwrapped: the host hands it side inputs (AdditionalInput) and sets its callbacks.</summary>
+        public Operation.Operation GetCurrentOperation()
+        {
+            Operation.Operation op = mCurrentTool;
+            while (op is GenericOperationWrapper w)
+                op = w.GetUnderlyingOperation();
+            return op;
+        }
+
         /// <summary>The old tool is put down (and remembered as the previous one when it records history).</summary>
         private void MakeCurrentTool(Operation.Operation op)
         {
