@@ -30,7 +30,7 @@ namespace PartsDesignControl.Nesting.Application.Commands
         private int mNestedEntityCount;
         private int mUnnestedItemCount;
         private readonly List<TransformRecord> mTransformRecords;
-        private readonly List<Entity> mRemovedEntities;
+        private readonly List<DrawingItem> mRemovedEntities;
         
         /// <summary>
         /// Gets the count of entities that were actually nested (after filtering out group children)
@@ -76,7 +76,7 @@ namespace PartsDesignControl.Nesting.Application.Commands
             mMaterialLength = materialLength;
             mMaterialWidth = materialWidth;
             mTransformRecords = new List<TransformRecord>();
-            mRemovedEntities = new List<Entity>();
+            mRemovedEntities = new List<DrawingItem>();
         }
 
         #endregion
@@ -117,6 +117,12 @@ namespace PartsDesignControl.Nesting.Application.Commands
 
         public void Execute()
         {
+            // A redo applies the result afresh: the records of the last application go
+            mTransformRecords.Clear();
+            mRemovedEntities.Clear();
+            mUnnestedMoveRecords.Clear();
+            mNestedEntityCount = 0;
+
             // BUILD LOOKUP DICTIONARIES ONCE - O(N) time, O(N) space
             // This replaces O(M*N) Linq Where/FirstOrDefault calls in the nested loop
             
@@ -561,7 +567,7 @@ namespace PartsDesignControl.Nesting.Application.Commands
             // 5. Now remove the collected items using world.Remove
             foreach (var item in itemsToDelete)
             {
-                mRemovedEntities.Add(item as Entity);
+                mRemovedEntities.Add(item);
                 mWorld.Remove(item);
             }
         }
