@@ -23,9 +23,9 @@ public class PartNumberLabelGenerator : EntityLabelGenerator
 			if (suffixIndex > 26)
 			{
 				uint firstLetterIndex = (suffixIndex - 1) / 26;
-				uint secondLetter = ((suffixIndex - 1) % 26 + 90);
+				uint secondLetter = ((suffixIndex - 1) % 26 + 65);
 				char c = (char)firstLetterIndex;
-				c = (char)(c + 65);
+				c = (char)(c + 64);
 				suffix = c.ToString() + (char)secondLetter;
 			}
 			else if (suffixIndex > 0)

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using ZALRERIO.Utilities;
 using NorvaLia;
 
 namespace PartsDesignControl.Plotter;

@@ -54,7 +54,7 @@ namespace PartsDesignControl.Operation.HLProduction
 					{
 						Entity ent = (Entity)di;
 
-						Regex r = new Regex( "[H]([0-9][0-9][0-9][0-9][0-9]*)([A-Z])*([A-Z])*(-1)*" );
+						Regex r = new Regex( "[H]([0-9][0-9][0-9][0-9][0-9]*)([A-Z])?([A-Z])?(-1)*" );
 						Regex r2 = new Regex( "([0-9]*)" );
 
 						pn = pn.ToUpper();
