@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -49,6 +50,8 @@ namespace DAP.Tests
             return FormattableString.Invariant($"{(e.GuideEntity ? "g" : "")}{e.VertexCount}v{curves}c{(e.IsClosed() ? "" : "o")}({r.X:0.##},{r.Y:0.##},{r.Width:0.##},{r.Height:0.##})");
         }
 
+        private static global::PartsDesignControl.Operation.Operation Tool(DrawingForm form) => form.GetDesignControl().GetCurrentOperation();
+
         [Fact]
         public void CustomizePatternCutsArcsRoundsAndWrapsAsOneUndo()
         {
@@ -84,6 +87,33 @@ namespace DAP.Tests
         }
 
         [Fact]
+        public void VisorCutDownFollowsItsInputsAndDrags()
+        {
+            using (DrawingForm form = Open())
+            {
+                Rect(form, 0, 0, 10, 4);
+                Run(form, "Select All", "tool Visor Cut Down");
+                Tool(form).AdditionalInput("Initialize");
+                Tool(form).AdditionalInput("SetCutDownSize", 1f);
+                // The cut line 1 below the top (curved 3 by default, drawn 3/4 of that), its end and control point markers.
+                Assert.StartsWith("4v0c(0,0,10,4) 2v1co(0,0.75,10,2.25) 4v4c", Shapes(form));
+                Tool(form).AdditionalInput("Cancel");
+                Assert.Equal("4v0c(0,0,10,4)", Shapes(form));
+                Tool(form).AdditionalInput("SetCurveDrop", 2f);
+                Tool(form).AdditionalInput("ReverseCurve", true);
+                Assert.Equal("2v1co(0,3,10,1.5)", Shapes(form).Split(' ')[1]);
+                Tool(form).AdditionalInput("IsCurved", false);
+                Run(form, "mouse down 5 3", "mouse move 5 2.5", "mouse up 5 2.5");
+                Assert.Equal("2v1co(0,2.5,10,0)", Shapes(form).Split(' ')[1]);
+                Tool(form).AdditionalInput("Accept");
+                Assert.Equal("4v1c(0,0,10,2.5)", Shapes(form));
+                Assert.Equal("New Pointer", form.GetDesignControl().GetCurrentTool());
+                Run(form, "undo");
+                Assert.Equal("4v0c(0,0,10,4)", Shapes(form));
+            }
+        }
+
+        [Fact]
         public void BumperCutterTrimsTheClickedBumperToItsCutLines()
         {
             using (DrawingForm form = Open())
@@ -106,7 +136,7 @@ namespace DAP.Tests
                 PartsDesignControl.PartsDesignControl control = form.GetDesignControl();
                 Rect(form, 0, 0, 10, 4, null, VertexType.LineOutward);
                 Entity hood = Rect(form, 20, 0, 10, 4, null, VertexType.CurveHood);
-                control.GetDrawing().GetSelection().Add(hood.GetSegments().Cast<EntitySegment>().ElementAt(1).GetSelectionItem(), true);
+                control.GetDrawing().GetSelection().Add(Segment(hood, 1).GetSelectionItem(), true);
                 Run(form, "tool Wrap Edge");
                 Assert.Equal(0, control.GetDrawing().GetSelection().Count());
                 OutlineSpan run = WrapEdgeSelectionGrouper.GroupIntoRuns(WrapEdgeMarkedSegmentScanner.FindMarkedSegments(control.GetDrawing())).Single();
@@ -117,6 +147,48 @@ namespace DAP.Tests
                 AssertBounds(0, 0, 10, 5, preview);
                 Run(form, "undo");
                 Assert.Equal("4v0c(0,0,10,4) 4v1c(20,0,10,4)", Shapes(form));
+            }
+        }
+
+        [Fact]
+        public void WrapEdgeFreePointsWrapsBetweenTwoPicks()
+        {
+            using (DrawingForm form = Open())
+            {
+                Rect(form, 0, 0, 10, 4);
+                Run(form, "tool Wrap Edge Free Points");
+                OutlineSpan span = null;
+                ((OperationWrapEdgeFreePoints)Tool(form)).OnSpanReady = s => span = s;
+                Run(form, "mouse down 2 4", "mouse up 2 4", "mouse down 8 4", "mouse up 8 4");
+                WrapEdgeCommand wrap = new WrapEdgeCommand(form.GetDesignControl().GetDrawing(), form.GetDesignControl(), span, new WrapEdgeParams { Extension = 1, FilletRadius = 0.25f }, allowCurveEndpoints: true);
+                Assert.NotNull(wrap.BuildPreviewTabPath());
+                form.GetDesignControl().Execute("Execute Command", wrap);
+                Assert.Equal("WrapEdgeFreePointMarkerItem 12v7c(0,0,10,5)", Shapes(form));
+                Assert.True(Entities(form).Single().IsInComplexPolygon(new PointF(5, 4.5f)));
+                Assert.False(Entities(form).Single().IsInComplexPolygon(new PointF(1, 4.5f)));
+            }
+        }
+
+        [Fact]
+        public void SpansThatCannotBeWrappedAreReportedWithTheirReason()
+        {
+            using (DrawingForm form = Open())
+            {
+                PartsDesignControl.PartsDesignControl control = form.GetDesignControl();
+                Entity hood = Rect(form, 0, 0, 10, 4, null, VertexType.CurveHood);
+                Entity open = Rect(form, 20, 0, 10, 4);
+                open.GetVertexAtPosition(0).IngressType = open.GetVertexAtPosition(3).EgressType = VertexType.None;
+                List<WrapEdgeSkipReason> picks = new List<WrapEdgeSkipReason>();
+                Run(form, "tool Wrap Edge Free Points");
+                ((OperationWrapEdgeFreePoints)Tool(form)).OnPickRejected = picks.Add;
+                Run(form, "mouse down 5 4", "mouse up 5 4", "mouse down 25 4", "mouse up 25 4");
+                Assert.Equal(new[] { WrapEdgeSkipReason.SpanTouchesWrapTag, WrapEdgeSkipReason.OutlineNotClosed }, picks.ToArray());
+
+                WrapEdgeCommand Wrap(Entity e, float extension) => new WrapEdgeCommand(control.GetDrawing(), control,
+                    new OutlineSpan(e, new SpanEndpoint(1, 0, e.GetVertexAtPosition(1).Position), new SpanEndpoint(2, 0, e.GetVertexAtPosition(2).Position)), new WrapEdgeParams { Extension = extension });
+                Assert.Equal(new[] { WrapEdgeSkipReason.SpanTouchesWrapTag }, Wrap(hood, 1).SkipReasons);
+                Assert.Equal(new[] { WrapEdgeSkipReason.OutlineNotClosed, WrapEdgeSkipReason.ZeroOrNegativeExtension }, Wrap(open, 0).SkipReasons);
+                Assert.Null(Wrap(open, 0).BuildPreviewTabPath());
             }
         }
 
@@ -159,7 +231,13 @@ namespace DAP.Tests
             }
         }
 
-        private static Drawing D(DrawingForm f) => f.GetDesignControl().GetDrawing();
+        private static PartsDesignControl.PartsDesignControl C(DrawingForm f) => f.GetDesignControl();
+
+        private static Drawing D(DrawingForm f) => C(f).GetDrawing();
+
+        private static EntitySegment Segment(Entity e, int i) => e.GetSegments().Cast<EntitySegment>().ElementAt(i);
+
+        private static ArrayList Segments(Entity e) => new ArrayList(e.GetSegments().Cast<EntitySegment>().Select(s => s.GetSelectionItem()).ToList());
 
         private static Selection Select(params DrawingItem[] items)
         {
@@ -180,30 +258,31 @@ namespace DAP.Tests
 
         private static Entity Designer(DrawingForm f, Entity e)
         {
-            f.GetDesignControl().SetDrawingMode(DrawingModes.IsDesigner);
+            C(f).SetDrawingMode(DrawingModes.IsDesigner);
             return e;
         }
 
         /// <summary>The ribbon's commands without an operation of their own, each on a 10 x 4 rectangle unless it says otherwise, and what they leave.</summary>
         public static IEnumerable<object[]> RibbonCommands() => new (Func<DrawingForm, ICommand>, string)[]
         {
-            (f => new SplitEntityCommand(D(f), f.GetDesignControl(), Rect(f, 0, 0, 10, 4), new PointF(5, -1), new PointF(5, 5)), "4v0c(-0.4,0,5,4) 4v0c(5.4,0,5,4)"),
-            (f => new SplitEntityCommand(D(f), f.GetDesignControl(), Rect(f, 0, 0, 10, 4), new PointF(-1, 2), new PointF(11, 2), true, 1, 0.3f), "6v6c(0,-0.4,10,2.5) 6v6c(0,2.59,10,1.81)"),
-            (f => new FilletCornerCommand(D(f), Select(Rect(f, 0, 0, 10, 4)), f.GetDesignControl(), 0.5f, new List<int> { 1 }), "5v3c(0,0,10,4)"),
-            (f => new FilletSegmentCommand(D(f), Rect(f, 0, 0, 10, 4), f.GetDesignControl(), 1, new PointF(9, 3), 1, 0.9f, new PointF(9, 4), 2, 0.25f, new PointF(10, 3)), "5v3c(0,0,10,4)"),
-            (f => { Entity e = Rect(f, 0, 0, 10, 4); SmartCurveV2Command curves = new SmartCurveV2Command(new System.Collections.ArrayList(e.GetSegments().Cast<EntitySegment>().Select(s => s.GetSelectionItem()).ToList()), Select(e), D(f), f.GetDesignControl()); curves.Execute(); return new RadiusSelectionEdgesCommand(D(f), Select(curves.GetNewEntity()), f.GetDesignControl()); }, "8v8c(0,0,10,4)"),
+            (f => new SplitEntityCommand(D(f), C(f), Rect(f, 0, 0, 10, 4), new PointF(5, -1), new PointF(5, 5)), "4v0c(-0.4,0,5,4) 4v0c(5.4,0,5,4)"),
+            (f => new SplitEntityCommand(D(f), C(f), Rect(f, 0, 0, 10, 4), new PointF(5, 5), new PointF(5, 9)), "4v0c(0,0,10,4)"),
+            (f => new SplitEntityCommand(D(f), C(f), Rect(f, 0, 0, 10, 4), new PointF(-1, 2), new PointF(11, 2), true, 1, 0.3f), "6v6c(0,-0.4,10,2.5) 6v6c(0,2.59,10,1.81)"),
+            (f => new FilletCornerCommand(D(f), Select(Rect(f, 0, 0, 10, 4)), C(f), 0.5f, new List<int> { 1 }), "5v3c(0,0,10,4)"),
+            (f => new FilletSegmentCommand(D(f), Rect(f, 0, 0, 10, 4), C(f), 1, new PointF(9, 3), 1, 0.9f, new PointF(9, 4), 2, 0.25f, new PointF(10, 3)), "5v3c(0,0,10,4)"),
+            (f => { Entity e = Rect(f, 0, 0, 10, 4); SmartCurveV2Command curves = new SmartCurveV2Command(Segments(e), Select(e), D(f), C(f)); curves.Execute(); return new RadiusSelectionEdgesCommand(D(f), Select(curves.GetNewEntity()), C(f)); }, "8v8c(0,0,10,4)"),
             (f => { Entity e = Rect(f, 0, 0, 10, 4); Rect(f, 1, 1, 2, 2); return new ZorderArrangeCommand(D(f), ZorderArrangeCommand.ZorderArrangeType.SendToBack, e); }, "4v0c(1,1,2,2) 4v0c(0,0,10,4)"),
             (f => new TransformMatrixCommand(Select(Rect(f, 0, 0, 10, 4)), 2, 3, 90), "4v0c(-2,3,4,10)"),
-            (f => new DeleteVertexCommand(D(f), f.GetDesignControl(), new System.Collections.ArrayList { Rect(f, 0, 0, 10, 4).GetVertexAtPosition(1) }, false), "3v0c(0,0,10,4)"),
-            (f => new DeleteVertexCommand(D(f), f.GetDesignControl(), new System.Collections.ArrayList { Designer(f, Rect(f, 0, 0, 10, 4)).GetVertexAtPosition(1) }, false), "3v0co(0,0,10,4)"),
-            (f => new DeleteSegmentCommand(D(f), f.GetDesignControl(), Rect(f, 0, 0, 10, 4).GetSegments().Cast<EntitySegment>().ElementAt(1)), "2v0c(0,0,10,0)"),
-            (f => new DeleteSegmentCommand(D(f), f.GetDesignControl(), Designer(f, Rect(f, 0, 0, 10, 4)).GetSegments().Cast<EntitySegment>().ElementAt(1)), "4v0co(0,0,10,4)"),
-            (f => new SmartCurveV2Command(new System.Collections.ArrayList(Rect(f, 0, 0, 10, 4).GetSegments().Cast<EntitySegment>().Select(s => s.GetSelectionItem()).ToList()), Select(Entities(f)[0]), D(f), f.GetDesignControl()), "4v4c(0,0,10,4)"),
+            (f => new DeleteVertexCommand(D(f), C(f), new ArrayList { Rect(f, 0, 0, 10, 4).GetVertexAtPosition(1) }, false), "3v0c(0,0,10,4)"),
+            (f => new DeleteVertexCommand(D(f), C(f), new ArrayList { Designer(f, Rect(f, 0, 0, 10, 4)).GetVertexAtPosition(1) }, false), "3v0co(0,0,10,4)"),
+            (f => new DeleteSegmentCommand(D(f), C(f), Segment(Rect(f, 0, 0, 10, 4), 1)), "2v0c(0,0,10,0)"),
+            (f => new DeleteSegmentCommand(D(f), C(f), Segment(Designer(f, Rect(f, 0, 0, 10, 4)), 1)), "4v0co(0,0,10,4)"),
+            (f => new SmartCurveV2Command(Segments(Rect(f, 0, 0, 10, 4)), Select(Entities(f)[0]), D(f), C(f)), "4v4c(0,0,10,4)"),
             (f => new RegroupSplitSidesCommand(D(f), GroupOf(f, Rect(f, 0, 0, 4, 4), Rect(f, 6, 0, 4, 4), Rect(f, 0, 6, 4, 4)), new PointF(5, 5), new PointF(1, 0)), "[4v0c(0,0,4,4) 4v0c(0,6,4,4)] 4v0c(6,0,4,4)"),
-            (f => { UnGroupCommand c = new UnGroupCommand(D(f), f.GetDesignControl()); c.AddGrouping(GroupOf(f, Rect(f, 0, 0, 4, 4), Rect(f, 6, 0, 4, 4))); return c; }, "4v0c(0,0,4,4) g4v0c(0,0,4,4) 4v0c(6,0,4,4) g4v0c(6,0,4,4)"),
+            (f => { UnGroupCommand c = new UnGroupCommand(D(f), C(f)); c.AddGrouping(GroupOf(f, Rect(f, 0, 0, 4, 4), Rect(f, 6, 0, 4, 4))); return c; }, "4v0c(0,0,4,4) g4v0c(0,0,4,4) 4v0c(6,0,4,4) g4v0c(6,0,4,4)"),
             (f => new TranslateEntityCommand(Rect(f, 0, 0, 10, 4), new PointF(1, 2)), "4v0c(1,2,10,4)"),
-            (f => { D(f).GetSelection().Add(Rect(f, 0, 0, 10, 4).GetSelectionItem(), true); return new CutSelectionCommand(D(f), f.GetDesignControl()); }, ""),
-            (f => { Entity e = Rect(f, 0, 0, 3, 4); e.GetVertexAtPosition(3).EgressType = e.GetVertexAtPosition(0).IngressType = VertexType.None; return new CopyAndFlipCommand(D(f), f.GetDesignControl(), Select(e), 0); }, "4v0co(0,0,3,4) 4v0co(-3,0,3,4)"),
+            (f => { D(f).GetSelection().Add(Rect(f, 0, 0, 10, 4).GetSelectionItem(), true); return new CutSelectionCommand(D(f), C(f)); }, ""),
+            (f => { Entity e = Rect(f, 0, 0, 3, 4); e.GetVertexAtPosition(3).EgressType = e.GetVertexAtPosition(0).IngressType = VertexType.None; return new CopyAndFlipCommand(D(f), C(f), Select(e), 0); }, "4v0co(0,0,3,4) 4v0co(-3,0,3,4)"),
         }.Select(c => new object[] { c.Item1, c.Item2 });
 
         [Theory]
