@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Runtime.InteropServices;
@@ -11,6 +12,8 @@ using Microsoft.ApplicationInsights;
 using Microsoft.ApplicationInsights.DataContracts;
 using Microsoft.ApplicationInsights.Extensibility;
 using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
+using PartsDesignControl.Operation;
 using Refit;
 using Xunit;
 using ZALRERIO.Api.DAPClient;
@@ -131,6 +134,47 @@ namespace DAP.Tests
             Assert.Equal(SystemInfoHelper.CpuName, snapshot.CpuName);
             Assert.NotEmpty(snapshot.Disks);
             Assert.All(snapshot.Disks, d => Assert.InRange(d.FreeBytes, 1, d.TotalBytes));
+        }
+    }
+}
+
+namespace DAP.Tests
+{
+    [Collection(ControlTests.Window)]
+    public class RoundedRectangleSettingsPersistenceTests
+    {
+        [Fact]
+        public void LoadsTheSavedSettingsSavesEachChangeAndFallsBackToTheDefaults()
+        {
+            var defaults = RoundedRectangleSettings.GetSettingsData();
+            var home = Path.Combine(Path.GetTempPath(), "dap-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", home);
+            try
+            {
+                var persistence = new RoundedRectangleSettingsPersistence();
+                var file = Path.Combine(home, "ZALRERIO", "DAP", "rounded-rectangle-settings.json");
+                var saved = new RoundedRectangleSettingsData { CornerRadiusPercent = 0.3f, CornerRadiusInches = 1.5f, RadiusMode = RadiusModeType.Inches, RadiusEdgesEnabled = true };
+                File.WriteAllText(file, JsonConvert.SerializeObject(saved));
+
+                persistence.Initialize();
+                Assert.Equal(JsonConvert.SerializeObject(saved), JsonConvert.SerializeObject(RoundedRectangleSettings.GetSettingsData()));
+                RoundedRectangleSettings.SessionCornerRadiusInches = 2f;
+                persistence.Shutdown();
+                RoundedRectangleSettings.SessionCornerRadiusInches = 3f;
+                Assert.Equal(2f, JsonConvert.DeserializeObject<RoundedRectangleSettingsData>(File.ReadAllText(file)).CornerRadiusInches);
+
+                RoundedRectangleSettings.LoadSettingsData(defaults);
+                File.WriteAllText(file, "{ broken");
+                new RoundedRectangleSettingsPersistence().LoadSettings();
+                File.Delete(file);
+                new RoundedRectangleSettingsPersistence().LoadSettings();
+                Assert.Equal(JsonConvert.SerializeObject(defaults), JsonConvert.SerializeObject(RoundedRectangleSettings.GetSettingsData()));
+            }
+            finally
+            {
+                RoundedRectangleSettings.LoadSettingsData(defaults);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+            }
         }
     }
 }

@@ -20,6 +20,7 @@ namespace DAP_WPF
     public partial class App : Application
     {
         private ServiceProvider _serviceProvider;
+        private readonly RoundedRectangleSettingsPersistence _roundedRectangleSettings = new RoundedRectangleSettingsPersistence();
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -31,6 +32,7 @@ namespace DAP_WPF
             SystemInfoHelper.Initialize();
             SystemInfoHelper.ReportSnapshot(telemetry.TelemetryClient);
 
+            _roundedRectangleSettings.Initialize();
             DispatchRegistry.Initialize();
             MainWindow = new MainWindow(_serviceProvider);
             MainWindow.Show();
@@ -38,6 +40,7 @@ namespace DAP_WPF
 
         protected override void OnExit(ExitEventArgs e)
         {
+            _roundedRectangleSettings.Shutdown();
             _serviceProvider?.GetRequiredService<ZALRERIOTelemetry>().TelemetryClient.Flush();
             _serviceProvider?.Dispose();
             base.OnExit(e);

@@ -22,7 +22,6 @@ namespace DAP_WPF
     {
         private readonly IServiceProvider _serviceProvider;
         private readonly AuthenticationManager _authenticationManager;
-        private EnUnitOfMeasurement _unitOfMeasurement;
 
         public MainWindow(IServiceProvider serviceProvider)
         {
@@ -154,7 +153,7 @@ namespace DAP_WPF
 
         public void UpdateUnitOfMeasure(EnUnitOfMeasurement unitOfMeasurement)
         {
-            _unitOfMeasurement = unitOfMeasurement;
+            PartsDesignControl.Operation.RoundedRectangleSettings.SessionUseMetricUnits = unitOfMeasurement == EnUnitOfMeasurement.Metric;
         }
 
         /// <summary>
