@@ -168,7 +168,7 @@ namespace DAP.Tests
         }
 
         [Fact]
-        public void GroupOptimallyGroupsHolesWithTheirBumper()
+        public void GroupOptimallyRegroupsHolesWithTheirBumper()
         {
             using (DrawingForm form = Open(ControlTests.Rectangle, Ellipse, Square))
             {
@@ -176,11 +176,12 @@ namespace DAP.Tests
                 List<Entity> shapes = Entities(form);
                 shapes[0].CoverageId = 1;
                 shapes[1].CoverageId = 2;
-                Run(form, "Group Optimally");
+                Run(form, "Select All", "Group", "Group Optimally");
                 Assert.Equal(new[] { shapes[0], shapes[1] }, D(form).DrawingItems.OfType<Group>().Single().GetEditables());
-                Assert.Equal(new[] { shapes[2] }, Entities(form));
+                Assert.Equal(new[] { shapes[2] }, Entities(form).Where(e => !e.GuideEntity));
                 Run(form, "undo");
-                Assert.Equal(shapes, Entities(form));
+                Assert.Equal(shapes, D(form).DrawingItems.OfType<Group>().Single().GetEditables());
+                Assert.Empty(Entities(form));
             }
         }
 

@@ -53,7 +53,7 @@ namespace PartsDesignControl.Operation.VariableGeometry
 			//Now make new groups...
 			foreach(DrawingItem di in GetWorld())
 			{
-				if ( di.IsEntity() )
+				if ( di.IsEntity() && !((Entity) di).GuideEntity )
 				{
 					string coverageName = GetSettings().LookupCoverage(((Entity) di).CoverageId);
 					if ( coverageName != null )
@@ -69,7 +69,7 @@ namespace PartsDesignControl.Operation.VariableGeometry
 							//Run every other drawing item to see if it is within the bounds of this bumper
 							foreach(DrawingItem di2 in GetWorld())
 							{
-								if (( di != di2 ) && ( di2.IsEntity() ))
+								if (( di != di2 ) && ( di2.IsEntity() ) && !((Entity) di2).GuideEntity)
 								{
 									string coverageName2 = GetSettings().LookupCoverage(((Entity) di2).CoverageId);
 									if ((coverageName2 != null) && (coverageName2.IndexOf("Hole") >=0))
