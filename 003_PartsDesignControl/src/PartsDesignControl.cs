@@ -37,9 +37,9 @@ namespace PartsDesignControl
         private decimal mWrapEdgeLength;
         private Selection mClipboardBuffer;
         private PositionTransformMode mArtworkLayoutMode = PositionTransformMode.Entity;
-        private RulerType mRulerType = RulerType.Inches;
-        private VertexType mWrapDirection = VertexType.CurveWrapOutward;
-        private CurveStyles mCurveStyle = CurveStyles.Smooth;
+        private readonly RulerType mRulerType = RulerType.Inches;
+        private readonly VertexType mWrapDirection = VertexType.CurveWrapOutward;
+        private readonly CurveStyles mCurveStyle = CurveStyles.Smooth;
         private RectangleF mUnnestedItemsBounds = RectangleF.Empty;
 
         public event NotifyUserHandler UserNotified;
@@ -98,8 +98,6 @@ namespace PartsDesignControl
 
         public RulerType GetRulerType() { return mRulerType; }
 
-        public void SetRulerType(RulerType t) { mRulerType = t; Invalidate(); }
-
         /// <summary>The snap grid: a quarter inch, or half a centimetre.</summary>
         public SnapGrid GetGrid()
         {
@@ -130,11 +128,7 @@ namespace PartsDesignControl
 
         public VertexType GetWrapDirection() { return mWrapDirection; }
 
-        public void SetWrapDirection(VertexType t) { mWrapDirection = t; }
-
         public CurveStyles GetCurveStyle() { return mCurveStyle; }
-
-        public void SetCurveStyle(CurveStyles s) { mCurveStyle = s; }
 
         public Colorizer GetColorizer() { return mColorizer; }
 

@@ -6,16 +6,23 @@ namespace PartsDesignControl.Command
 {
     /// <summary>
     /// Moves every entity's outline from its entity placement (EntityPosition/EntityVector) to its
-    /// artwork placement (ArtworkPosition/ArtworkVector); the placements themselves stay. Undo moves it back.
+    /// artwork placement (ArtworkPosition/ArtworkVector), or back when made for the entity placement; the
+    /// placements themselves stay. Undo moves it back.
     /// </summary>
     public class MoveToArtworkPositionCommand : ICommand
     {
         private Drawing mWorld;
         private List<(Entity Entity, Matrix Move)> mMoves;
+        private readonly bool mToArtwork;
 
-        public MoveToArtworkPositionCommand(Drawing world)
+        public MoveToArtworkPositionCommand(Drawing world) : this(world, true)
+        {
+        }
+
+        protected MoveToArtworkPositionCommand(Drawing world, bool toArtwork)
         {
             mWorld = world;
+            mToArtwork = toArtwork;
         }
 
         public void Execute()
@@ -26,7 +33,9 @@ namespace PartsDesignControl.Command
                 foreach (DrawingItem item in mWorld)
                     foreach (DrawingItem di in item.GetEditables())
                         if (di is Entity e)
-                            mMoves.Add((e, PlacementMove(e.EntityPosition, e.EntityVector, e.ArtworkPosition, e.ArtworkVector)));
+                            mMoves.Add((e, mToArtwork
+                                ? PlacementMove(e.EntityPosition, e.EntityVector, e.ArtworkPosition, e.ArtworkVector)
+                                : PlacementMove(e.ArtworkPosition, e.ArtworkVector, e.EntityPosition, e.EntityVector)));
             }
             foreach (var (e, m) in mMoves)
                 MoveOutline(e, m);
@@ -46,11 +55,11 @@ namespace PartsDesignControl.Command
 
         public string GetDescription()
         {
-            return "Move To Artwork Position";
+            return mToArtwork ? "Move To Artwork Position" : "Move To Entity Position";
         }
 
         /// <summary>The move that takes the placement (fromPosition, fromVector) onto (toPosition, toVector).</summary>
-        internal static Matrix PlacementMove(System.Drawing.PointF fromPosition, System.Drawing.PointF fromVector, System.Drawing.PointF toPosition, System.Drawing.PointF toVector)
+        private static Matrix PlacementMove(System.Drawing.PointF fromPosition, System.Drawing.PointF fromVector, System.Drawing.PointF toPosition, System.Drawing.PointF toVector)
         {
             ArtworkDeltaCalculator delta = new ArtworkDeltaCalculator(fromPosition, fromVector, toPosition, toVector);
             delta.Calculate();
@@ -60,7 +69,7 @@ namespace PartsDesignControl.Command
             return m;
         }
 
-        internal static void MoveOutline(Entity e, Matrix m)
+        private static void MoveOutline(Entity e, Matrix m)
         {
             foreach (Vertex v in e.myVerticies)
                 v.Transform(m, TransformType.StandardTransform);
