@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 namespace PartsDesignControl
 {
-    /// <summary>The segments of an outline in vertex order: one from each vertex that leaves towards the next.</summary>
+    /// <summary>The segments of an outline in vertex order: one from each vertex that leaves towards the next
+    /// (the last towards the first: an outline is closed when every vertex leaves on a side, Entity.IsClosed).</summary>
     public class EntitySegments : IEnumerable<EntitySegment>
     {
         private readonly VertexList mVerticies;
@@ -26,8 +27,6 @@ namespace PartsDesignControl
             {
                 Vertex start = mVerticies[i];
                 if (start.EgressType == VertexType.None)
-                    continue;
-                if (i == count - 1 && mVerticies[0].IngressType == VertexType.None)
                     continue;
                 yield return mCache.Get(mEntity, start, mVerticies[(i + 1) % count]);
             }

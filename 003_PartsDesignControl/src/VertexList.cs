@@ -7,8 +7,8 @@ namespace PartsDesignControl
     /// <summary>
     /// The ordered vertices of an entity. Add and Insert connect a vertex that has no types yet
     /// (Add with a line by default, Insert with the sides of the segment it splits), Remove joins
-    /// the neighbours up again; the *AndPreserve edits, RemoveAt and RemoveWithoutRecalculating
-    /// leave every type and control point as it is.
+    /// the neighbours up again; the *AndPreserve edits (but for an open end that AddAndPreserve
+    /// continues), RemoveAt and RemoveWithoutRecalculating leave every type and control point as it is.
     /// The control points of curved sides are kept in the entity's control point list.
     /// </summary>
     public class VertexList : IList<Vertex>, ICollection
@@ -63,8 +63,11 @@ namespace PartsDesignControl
             AddAndPreserve(v);
         }
 
+        /// <summary>Adds <paramref name="v"/> with its types; an open end before it takes the side <paramref name="v"/> comes in on.</summary>
         public void AddAndPreserve(Vertex v)
         {
+            if (mItems.Count > 0 && !(v is ControlVertex) && v.IngressType != VertexType.None && mItems[mItems.Count - 1].EgressType == VertexType.None)
+                mItems[mItems.Count - 1].EgressType = v.IngressType;
             mItems.Add(v);
             Attach(v);
         }

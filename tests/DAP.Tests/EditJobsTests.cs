@@ -120,16 +120,16 @@ namespace DAP.Tests
         [Fact]
         public void RenderStringTurnsTextIntoGroupedOutlines()
         {
-            using (DrawingForm form = Open("Render String | string HI | font DejaVu Sans | float 1 | bool true | point 1,1"))
+            using (DrawingForm form = Open("Render String | string DO | font DejaVu Sans | float 1 | int 0 | point 1,1"))
             {
+                // Each letter's hole and outer outline, closed along its curves and straight sides (a side after a curve too).
                 Group text = D(form).DrawingItems.OfType<Group>().Single();
-                List<Entity> letters = text.GetEditables().Cast<Entity>().ToList();
-                Assert.Equal(2, letters.Count);
-                Assert.All(letters, e => Assert.True(e.IsClosed()));
-                RectangleF h = letters[0].GetBoundingRectangle(), i = letters[1].GetBoundingRectangle();
-                Assert.True(h.Left > 1 && h.Right < i.Left);
-                Assert.Equal(0.91f, h.Height, 2);
-                Assert.Equal(h.Height, i.Height, 3);
+                List<Entity> outlines = text.GetEditables().Cast<Entity>().ToList();
+                Assert.Equal(4, outlines.Count);
+                Assert.All(outlines, e => Assert.True(e.IsClosed() && e.GetSegments().Count() == e.VertexCount));
+                RectangleF d = outlines[1].GetBoundingRectangle(), o = outlines[3].GetBoundingRectangle();
+                Assert.True(d.Left > 1 && d.Right < o.Left && d.Contains(outlines[0].GetBoundingRectangle()) && o.Contains(outlines[2].GetBoundingRectangle()));
+                Assert.Equal(0.91f, d.Height, 2);
             }
         }
 

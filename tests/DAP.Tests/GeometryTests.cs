@@ -92,15 +92,16 @@ namespace DAP.Tests
             Assert.DoesNotContain(outside, t => t.From.X == t.To.X && (t.From.X == 1 || t.From.X == 2));
             Assert.All(Results(pieces.Subtractions), r => Assert.False(r.DrawingPath.isClosed()));
 
-            // Second cut of the strip that was inside the first cutter: its old cut line stays out too.
+            // Second cut of the strip that was inside the first cutter: its old cut line stays in its outline, the new one out.
             DrawingPathObject cutter2 = Rect(1.5f, -1, 1.5f, 6);
             PolygonComparison second = new PolygonComparison();
             second.ExcludeMixedEdges(true, cutter2);
             second.AddContour(Assert.Single(Results(pieces.Intersections)).AssociatedContour);
             PolygonMergeResult strip = second.ProcessPaths(new ArrayList { cutter2 });
             var left = Results(strip.Subtractions).Where(r => r.Parents[0] != cutter2).SelectMany(r => Transitions(r.DrawingPath)).ToList();
-            Assert.Equal(2, left.Count);
-            Assert.All(left, t => Assert.True(t.From.Y == t.To.Y && Math.Min(t.From.X, t.To.X) == 1 && Math.Max(t.From.X, t.To.X) == 1.5f));
+            Assert.Equal(3, left.Count);
+            Assert.Single(left, t => t.From.X == 1 && t.To.X == 1);
+            Assert.All(left.Where(t => t.From.X != t.To.X), t => Assert.True(t.From.Y == t.To.Y && Math.Min(t.From.X, t.To.X) == 1 && Math.Max(t.From.X, t.To.X) == 1.5f));
         }
 
         [Fact]

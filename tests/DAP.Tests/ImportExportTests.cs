@@ -143,6 +143,15 @@ namespace DAP.Tests
                 Assert.Equal(count, Entities(form).Count);
                 // Traced images may lose a pixel (1/96 inch) at an edge.
                 AssertNear(new[] { x, y, width, height }, Bounds(Entities(form)), 0.025f);
+
+                // All of it comes back from Write XPL (the svg's shape of one curve and its closing line too).
+                string xpl = TempFile("copy.xpl");
+                Run(form, $"Write XPL | string {xpl}");
+                using (DAP.DrawingForm copy = Open($"Import File | string {xpl} | string xpl | token"))
+                {
+                    Assert.Equal(count, Entities(copy).Count);
+                    AssertNear(new[] { x, y, width, height }, Bounds(Entities(copy)), 0.025f);
+                }
             }
         }
 

@@ -195,14 +195,9 @@ namespace DAP.Tests
         [Fact]
         public void CarveDrawingCutsTheSelectionIntoStrips()
         {
-            using (DrawingForm form = Open())
-            {
-                Rect(form, 0, 0, 10, 4);
-                Run(form, "Select All", "Carve Drawing");
-                List<Entity> pieces = Entities(form);
-                Assert.Equal(new[] { 0f, 0.5f, 3.5f, 6.5f, 9.5f }, pieces.Select(p => p.GetBoundingRectangle().Left).Distinct().OrderBy(x => x));
-                Assert.All(pieces, p => Assert.True(p.GetBoundingRectangle().Width <= 3.001f));
-            }
+            // Each piece follows the rectangle's outline and the cut lines, 0.5 in from its left side and then every 3 in.
+            using (DrawingForm form = Open("tool Draw Rectangle", "mouse down 1 1", "mouse move 8 4", "mouse up 8 4", "Select All", "Carve Drawing"))
+                Assert.Equal("4v0c(1,1,0.5,3) 4v0c(1.5,1,3,3) 4v0c(4.5,1,3,3) 4v0c(7.5,1,0.5,3)", Shapes(form));
         }
 
         [Fact]

@@ -29,7 +29,6 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
 			public PointD ControlPoint2;
 			public bool IsBezier;
 			public Transition.TransitionTypeEnum TransitionType;
-			public bool Bounds = true;
 		}
 
 		public Contour()
@@ -75,8 +74,8 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
 		}
 
 		/// <summary>
-		/// Makes this contour a copy of a chain of edges, in the order given. The copies of edges that bound
-		/// the excluded path do not bound this contour.
+		/// Makes this contour a copy of a chain of edges, in the order given. The copies of the excluded path's
+		/// edges bound it too: a region cut off by that path keeps the cut line in its outline.
 		/// </summary>
 		public void CloneFromEdgeList(ArrayList edges, DrawingPathObject excluded)
 		{
@@ -97,14 +96,6 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
 					s.IsBezier = true;
 					s.ControlPoint1 = forward ? be.ControlPoint1 : be.ControlPoint2;
 					s.ControlPoint2 = forward ? be.ControlPoint2 : be.ControlPoint1;
-				}
-				foreach (Contour c in e.Inside.BoundedContours)
-				{
-					s.Bounds &= c.ParentPath != excluded;
-				}
-				foreach (Contour c in e.Outside.BoundedContours)
-				{
-					s.Bounds &= c.ParentPath != excluded;
 				}
 				segments.Add(s);
 				at = s.End;
@@ -233,10 +224,7 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
 		{
 			Edge e = s.IsBezier ? new BezierEdge(from, to, s.ControlPoint1, s.ControlPoint2) : new Edge(from, to);
 			e.TransitionType = s.TransitionType;
-			if (s.Bounds)
-			{
-				e.Inside.BoundedContours.Add(this);
-			}
+			e.Inside.BoundedContours.Add(this);
 			mEdges.Add(e);
 		}
 
