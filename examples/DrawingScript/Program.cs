@@ -23,6 +23,7 @@ namespace DrawingScript
             DrawingForm form = new DrawingForm();
             PartsDesignControl.PartsDesignControl control = form.GetDesignControl();
             control.UserNotified += (sender, e) => Console.WriteLine((e.IsCritical ? "error: " : "") + e.Message);
+            control.NestingError += (sender, e) => Console.WriteLine((e.IsFatal ? "error: " : "") + e.Message);
             form.Show();
             try
             {

@@ -1,13 +1,18 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Printing;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using DAP;
+using PartsDesignControl.Nesting.Domain.Entities;
 
 namespace DrawingScript
 {
@@ -16,11 +21,16 @@ namespace DrawingScript
     /// and lines starting with # are skipped (README, "The drawing control"):
     ///   Operation Name | type value | ...   Execute(name, args), each argument typed as the operation reads it:
     ///                                       string, int, uint, float, double, decimal, bool, point x,y, font family,
-    ///                                       token (a CancellationToken, as Import File takes), or the name of an
-    ///                                       enum of the control (DrawingModes EditMode)
+    ///                                       token (a CancellationToken, as Import File takes), printer name (its
+    ///                                       PrinterSettings), list [type value ...] (an ArrayList), bytes path (the
+    ///                                       file's bytes), or the name of an enum of the control (DrawingModes EditMode)
     ///   tool Operation Name                 SetCurrentTool(name)
     ///   previous                            SetToPreviousTool()
     ///   async Operation Name | ...          ExecuteAsync(name, args), waiting until it has ended
+    ///   input Verb | ...                    the current tool's AdditionalInput(verb, args), as the side panels call it
+    ///   plot all|selected Plotter | printer the ribbon's Plot All / Plot Selected: PlotAsync, waiting until it has ended
+    ///   nest Strategy | length | width | margin | spacing
+    ///                                       the ribbon's Nest: NestAsync on that sheet, waiting until it has ended
     ///   mouse down|move|up x y [button]     the mouse at the world point (x, y) in inches, through the control's
     ///                                       mouse handling; a move carries the button that is down
     ///   key Key [Modifier ...]              a key (System.Windows.Forms.Keys) pressed and released on the control
@@ -70,6 +80,21 @@ namespace DrawingScript
                 case "async":
                     ExecuteAsync(control, rest);
                     break;
+                case "input":
+                    string[] input = rest.Split('|');
+                    control.GetCurrentOperation().AdditionalInput(new object[] { input[0].Trim() }.Concat(Arguments(input)).ToArray());
+                    break;
+                case "plot":
+                    string[] plot = rest.Split(new[] { ' ' }, 2)[1].Split('|');
+                    Wait(control.PlotAsync(plot[0].Trim(), plot[1].Trim(), rest.StartsWith("selected")));
+                    break;
+                case "nest":
+                    string[] nest = rest.Split('|');
+                    double[] sizes = nest.Skip(1).Select(n => double.Parse(n, CultureInfo.InvariantCulture)).ToArray();
+                    NestingConfiguration configuration = NestingConfiguration.Default;
+                    configuration.PartSpacing = sizes[3];
+                    Wait(control.NestAsync(nest[0].Trim(), new SheetDefinition { Length = sizes[0], Width = sizes[1], Margin = sizes[2] }, configuration, null, CancellationToken.None));
+                    break;
                 case "mouse":
                     held = Mouse(control, rest.Split(' '), held);
                     break;
@@ -116,6 +141,21 @@ namespace DrawingScript
                     return new PointF(float.Parse(xy[0], c), float.Parse(xy[1], c));
                 case "font": return new FontFamily(value);
                 case "token": return CancellationToken.None;
+                case "printer":
+                    PrinterSettings printer = new PrinterSettings();
+                    try
+                    {
+                        printer.PrinterName = value;
+                    }
+                    catch (NullReferenceException)
+                    {
+                        // Mono with no printers installed fails to look the name up after it has set it.
+                    }
+                    return printer;
+                case "list":
+                    string[] list = value.Split(new[] { ' ' }, 2);
+                    return new ArrayList(list.Length > 1 ? list[1].Split(' ').Select(v => Argument(list[0] + " " + v)).ToArray() : new object[0]);
+                case "bytes": return File.ReadAllBytes(value);
             }
             Type type = typeof(PartsDesignControl.PartsDesignControl).Assembly.GetTypes().FirstOrDefault(t => t.IsEnum && t.Name == tv[0]);
             if (type == null)
@@ -143,6 +183,17 @@ namespace DrawingScript
             {
                 control.LongRunningProcessWarningDisplay -= onDisplay;
             }
+        }
+
+        /// <summary>Lets the window run until <paramref name="task"/> has ended; its error is thrown.</summary>
+        private static void Wait(Task task)
+        {
+            while (!task.IsCompleted)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            task.GetAwaiter().GetResult();
         }
 
         /// <summary>The world point in pixels of the control's view, then its OnMouseDown/Move/Up as the window system calls them.</summary>

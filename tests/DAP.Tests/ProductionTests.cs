@@ -65,7 +65,6 @@ namespace DAP.Tests
 
         [Theory]
         [InlineData("HPGLRollPlotter", "IN;PU203,203;PD2235,203;PD2235,1219;PD203,1219;PD203,203;SP0;IN;")]
-        [InlineData("HPGL1000", "IN;PU200,200;PD2200,200;PD2200,1200;PD200,1200;PD200,200;SP0;IN;")]
         [InlineData("HPGLTintRollPlotter", "IN;PU2235,1219;PD203,1219;PD203,203;PU2235,1219;PD2235,203;PD203,203;SP0;IN;")]
         [InlineData("GPGLRollPlotter", "M51,51|D559,51|D559,305|D51,305|D51,51|")]
         [InlineData("GPGLTintRollPlotter", "M51,51|D559,51|D559,305|M51,51|D51,305|D559,305|")]
@@ -75,6 +74,20 @@ namespace DAP.Tests
             {
                 form.GetDesignControl().PlotAsync(plotter, "Plotter 1", false).Wait();
                 Assert.Equal(new[] { "Plotter 1 - DAP.prn: " + commands }, Jobs());
+            }
+        }
+
+        [Fact]
+        public void ScriptLinesPlotNestAndGiveTheToolItsSideInputs()
+        {
+            using (DrawingForm form = Open(TwoRectangles, "plot all HPGL1000 | Plotter 1", "nest Quick Nest | 10 | 8 | 0.5 | 0.125"))
+            {
+                Assert.Equal(new[] { "Plotter 1 - DAP.prn: IN;PU200,200;PD2200,200;PD2200,1200;PD200,1200;PD200,200;PU3200,200;PD4200,200;PD4200,2200;PD3200,2200;PD3200,200;SP0;IN;" }, Jobs());
+                Assert.Equal(new[] { 0.5f, 0.5f }, Entities(form).Select(e => e.GetBoundingRectangle().Y));
+                Run(form, "undo", "UnSelect All", "tool New Pointer", "mouse down 4.5 2", "mouse up 4.5 2",
+                    "tool Visor Cut Down", "input Initialize", "input IsCurved | bool false", "input SetCutDownSize | float 0.5", "input Accept");
+                AssertBounds(1, 1, 2, 1, Entities(form)[0].GetBoundingRectangle());
+                AssertBounds(4, 1, 1, 1.5f, Entities(form)[1].GetBoundingRectangle());
             }
         }
 
