@@ -40,6 +40,7 @@ namespace System
             }
         }
 
+        // On net48 a nint (ImageImporter's resPtr) does not show IntPtr's own ToPointer; this one serves it.
         extension(IntPtr p)
         {
             public unsafe void* ToPointer() => (void*)p;

@@ -22,11 +22,6 @@ namespace PartsDesignControl
             mAnchor = anchor;
         }
 
-        public Vertex GetAnchor()
-        {
-            return mAnchor;
-        }
-
         public override object Clone(Entity p)
         {
             return new ControlVertex(mAnchor, myPoint.X, myPoint.Y);

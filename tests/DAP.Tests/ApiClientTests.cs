@@ -26,12 +26,11 @@ namespace DAP.Tests
         {
             using var api = new LocalListener(200, Ok + "{\"allowed\":true}}");
             var services = new ServiceCollection();
-            services.AddRefitClient<IDAPClientApi>().ConfigureHttpClient(c => c.BaseAddress = api.BaseAddress);
+            services.AddRefitClient<IDAPClientApi>(Token).ConfigureHttpClient(c => c.BaseAddress = api.BaseAddress);
             var client = services.BuildServiceProvider().GetRequiredService<IDAPClientApi>();
 
             Assert.True((await client.UpdateLoginAsync("K 1", new Manifest())).Content.Success);
-            Assert.Equal("POST /api/v1/dap/login?wsKey=K%201 {}", api.Request + " " + api.Body);
-            Assert.Null(api.Authorization);
+            Assert.Equal("POST /api/v1/dap/login?wsKey=K%201 {} Bearer TOKEN", api.Request + " " + api.Body + " " + api.Authorization);
             Assert.True((await client.CanScreenCapAsync()).Content.Response.Allowed);
             Assert.Equal("GET /api/v1/dap/checkScreenCap", api.Request);
         }
@@ -40,10 +39,10 @@ namespace DAP.Tests
         public async Task PatternApiDownloadsAPatternAndUploadsARevision()
         {
             using var api = new LocalListener(200, Ok + "{\"patternName\":\"Hood\",\"patternInfo\":\"AQID\"}}");
-            var client = Client<IPatternApi>(api);
+            var client = Client<IPatternApi>(api, Token);
 
             var pattern = (await client.GetVkmAsync("PN-1", 5)).Content.Response;
-            Assert.Equal("GET /api/v1/patterns/vkm/PN-1/5", api.Request);
+            Assert.Equal("GET /api/v1/patterns/vkm/PN-1/5 Bearer TOKEN", api.Request + " " + api.Authorization);
             Assert.Equal("Hood", pattern.PatternName);
             Assert.Equal(new byte[] { 1, 2, 3 }, pattern.PatternInfo);
             await client.UpdateRevisionAsync(3, new SaveRevisionWithPartNumberRequest());
@@ -54,8 +53,8 @@ namespace DAP.Tests
         public async Task PartMediaApiListsInstallNotes()
         {
             using var api = new LocalListener(200, Ok + "[{},{}]}");
-            var notes = await Client<IPartMediaApi>(api).GetNotesAsync("PN 1");
-            Assert.Equal("GET /api/v1/partmedia/PN%201/notes", api.Request);
+            var notes = await Client<IPartMediaApi>(api, Token).GetNotesAsync("PN 1");
+            Assert.Equal("GET /api/v1/partmedia/PN%201/notes Bearer TOKEN", api.Request + " " + api.Authorization);
             Assert.Equal(2, notes.Content.Response.Count);
         }
 
@@ -63,8 +62,8 @@ namespace DAP.Tests
         public async Task PlotApiRecordsAPlot()
         {
             using var api = new LocalListener(200, Ok + "{\"allowPlot\":true,\"identifier\":42}}");
-            var record = (await Client<IPlotApi>(api).RecordPlotAsync(new PlotRequest())).Content.Response;
-            Assert.Equal("POST /api/v1/plot {}", api.Request + " " + api.Body);
+            var record = (await Client<IPlotApi>(api, Token).RecordPlotAsync(new PlotRequest())).Content.Response;
+            Assert.Equal("POST /api/v1/plot {} Bearer TOKEN", api.Request + " " + api.Body + " " + api.Authorization);
             Assert.Equal((true, 42), (record.AllowPlot, record.Identifier));
         }
 

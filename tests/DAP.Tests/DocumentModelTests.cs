@@ -161,23 +161,6 @@ namespace DAP.Tests
         }
 
         [Fact]
-        public void GroupCommandGroupsAndUngroupsAndHitsTheGroup()
-        {
-            Entity a = Rectangle(0, 0, 1, 1);
-            Entity b = Rectangle(3, 0, 1, 1);
-            GroupCommand group = new GroupCommand(mDrawing, mSettings, Select(a, b));
-            group.Execute();
-            Group g = (Group)Assert.Single(mDrawing.DrawingItemsList);
-            Assert.Same(g, GroupHelper.GetGroupContainingEntity(mDrawing, b));
-            Assert.Same(g.GetSelectionItem(), g.HitTest(3.5f, 0.5f));
-            Assert.Equal(new DrawingItem[] { a, b }, g.GetEditables());
-
-            group.Unexecute();
-            Assert.Equal(new[] { a, b }, mDrawing.DrawingItemsList);
-            Assert.Null(GroupHelper.GetGroupContainingEntity(mDrawing, a));
-        }
-
-        [Fact]
         public void VertexTypesRoundTripThroughTheirFileValues()
         {
             VertexType[] all = { VertexType.None, VertexType.Line, VertexType.Curve, VertexType.CurveHood, VertexType.CurveWrapOutward,

@@ -160,10 +160,15 @@ namespace DAP.Tests
         {
             using (DrawingForm form = Open(ControlTests.Rectangle, Ellipse, "Select All", "Group"))
             {
-                Assert.Equal(2, D(form).DrawingItems.OfType<Group>().Single().GetEditables().Count);
+                Group g = D(form).DrawingItems.OfType<Group>().Single();
+                Entity ellipse = (Entity)g.GetEditables()[1];
+                Assert.Equal(2, g.GetEditables().Count);
+                Assert.Same(g, GroupHelper.GetGroupContainingEntity(D(form), ellipse));
+                Assert.Same(g.GetSelectionItem(), g.HitTest(5, 3));
                 Run(form, "undo");
                 Assert.Empty(D(form).DrawingItems.OfType<Group>());
                 Assert.Equal(2, Entities(form).Count);
+                Assert.Null(GroupHelper.GetGroupContainingEntity(D(form), ellipse));
             }
         }
 

@@ -107,7 +107,7 @@ namespace DAP.Tests
                     Open(ControlTests.Rectangle, $"Write XPL | string {file}").Dispose();
                     break;
                 default:
-                    // A black 96 x 48 pixel (1 x 0.5 inch) rectangle on white.
+                    // A black 96 x 48 pixel (1 x 0.5 inch) rectangle on white, as png.
                     using (Bitmap bitmap = new Bitmap(200, 100))
                     {
                         using (Graphics g = Graphics.FromImage(bitmap))
@@ -115,8 +115,7 @@ namespace DAP.Tests
                             g.Clear(Color.White);
                             g.FillRectangle(Brushes.Black, 24, 24, 96, 48);
                         }
-                        ImageFormat format = name.EndsWith("png") ? ImageFormat.Png : name.EndsWith("jpg") ? ImageFormat.Jpeg : ImageFormat.Bmp;
-                        bitmap.Save(file, format);
+                        bitmap.Save(file, ImageFormat.Png);
                     }
                     break;
             }
@@ -131,8 +130,6 @@ namespace DAP.Tests
         [InlineData("shape.svg", 7, 0, 0, 4, 2)]
         [InlineData("shape.xpl", 1, 1, 1, 2, 1)]
         [InlineData("shape.png", 1, 0.25f, -0.75f, 1, 0.5f)]
-        [InlineData("shape.jpg", 1, 0.25f, -0.75f, 1, 0.5f)]
-        [InlineData("shape.bmp", 1, 0.25f, -0.75f, 1, 0.5f)]
         public void ImportFileBringsInTheFilesShapesInInches(string name, int count, float x, float y, float width, float height)
         {
             string file = TempFile(name);

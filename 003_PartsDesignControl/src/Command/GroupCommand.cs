@@ -20,11 +20,6 @@ namespace PartsDesignControl.Command
             mMembers = new List<SelectionItem>(s);
         }
 
-        public Group GetGroup()
-        {
-            return mGroup;
-        }
-
         public void Execute()
         {
             if (mGroup == null)

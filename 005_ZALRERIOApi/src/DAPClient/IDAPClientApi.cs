@@ -8,6 +8,7 @@ using ZALRERIO.Api.DAP;
 
 namespace ZALRERIO.Api.DAPClient
 {
+    [Headers("Authorization: Bearer")]
     public interface IDAPClientApi
     {
         /// <summary>

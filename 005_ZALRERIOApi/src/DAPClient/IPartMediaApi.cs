@@ -9,6 +9,7 @@ namespace ZALRERIO.Api.DAPClient
     /// <summary>
     /// Api for requesting part media information.
     /// </summary>
+    [Headers("Authorization: Bearer")]
     public interface IPartMediaApi
     {
         /// <summary>

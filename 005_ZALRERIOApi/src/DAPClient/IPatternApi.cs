@@ -10,6 +10,7 @@ namespace ZALRERIO.Api.DAPClient
     /// <summary>
     /// Api for requesting pattern information.
     /// </summary>
+    [Headers("Authorization: Bearer")]
     public interface IPatternApi
     {
         /// <summary>

@@ -5,6 +5,7 @@ using ZALRERIO.Dto.Models.Responses.PlotResponses;
 
 namespace ZALRERIO.Api.DAPClient
 {
+    [Headers("Authorization: Bearer")]
     public interface IPlotApi
     {
         [Post("/api/v1/plot")]
