@@ -35,6 +35,10 @@ internal static class WpfDispatchHelper
     /// </summary>
     public static void OpenInBrowser(string url)
     {
-        Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+        if (!Uri.TryCreate(url, UriKind.Absolute, out Uri target) || (target.Scheme != Uri.UriSchemeHttp && target.Scheme != Uri.UriSchemeHttps))
+        {
+            return;
+        }
+        Process.Start(new ProcessStartInfo(target.AbsoluteUri) { UseShellExecute = true });
     }
 }
