@@ -11,6 +11,7 @@ namespace PartsDesignControl.Command
         private Selection mSelection;
         private NestedCommandCommand mNestedCommand;
         private ArrayList mDeleteVertex;
+        private ICommand mDeleteVertexCommand;
 
 
         // Remember each deleted entity's original group (if any)
@@ -121,12 +122,8 @@ namespace PartsDesignControl.Command
             if (mDeleteVertex.Count > 0)
             {
                 ICommand c = new DeleteVertexCommand(mWorld, mSettings, mDeleteVertex);
+                mDeleteVertexCommand = c;
                 c.Execute();
-
-                if (mNestedCommand != null)
-                {
-                    mNestedCommand.AddCommand(c);
-                }
             }
         }
 
@@ -165,8 +162,7 @@ namespace PartsDesignControl.Command
 
             if (mDeleteVertex.Count > 0)
             {
-                ICommand c = new DeleteVertexCommand(mWorld, mSettings, mDeleteVertex);
-                c.Unexecute();
+                mDeleteVertexCommand?.Unexecute();
             }
         }
 
