@@ -191,12 +191,16 @@ namespace PartsDesignControl.Command
                 // Calculate Internal Angle (Geometric angle between segments, 180 = straight, 0 = U-turn)
                 double internalAngle = 180.0 - angleBetween;
 
+                // Internal angle at the segment's end vertex (p3); an open path's last point is no corner
+                PointF vecAfter = Normalize(new PointF(p_next.X - p3.X, p_next.Y - p3.Y));
+                double internalAngleEnd = (i < simplifiedPath.Count - 2 || isClosed) ? 180.0 - AngleBetween(vecOutgoing, vecAfter) : 180.0;
+
 
                 bool isForcedCorner = (enforcedCornerIndices != null && enforcedCornerIndices.Contains(i)) || (enforcedCornerIndices != null && enforcedCornerIndices.Contains(i + 1));
                 bool isForcedSmooth = (enforcedSmoothIndices != null && enforcedSmoothIndices.Contains(i)) || (enforcedSmoothIndices != null && enforcedSmoothIndices.Contains(i + 1));
 
                 // Corner if FORCED corner OR (NOT Forced Smooth AND internal angle is sharp (internalAngle <= threshold))
-                bool isCorner = isForcedCorner || (!isForcedSmooth && internalAngle <= cornerAngleThreshold);
+                bool isCorner = isForcedCorner || (!isForcedSmooth && (internalAngle <= cornerAngleThreshold || internalAngleEnd <= cornerAngleThreshold));
 
                 Trace.WriteLine($"[Bezier] Pt {i}: Deflect={angleBetween:F1}, Internal={internalAngle:F1}, Threshold={cornerAngleThreshold:F1}, Forced={isForcedCorner}, ForcedSmooth={isForcedSmooth} -> IsCorner={isCorner}");
 
