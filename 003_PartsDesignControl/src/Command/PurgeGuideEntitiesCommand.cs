@@ -19,6 +19,7 @@ namespace PartsDesignControl.Command
         }
         public void Execute()
         {
+            mItems.Clear();
             foreach (DrawingItem di in mWorld.DrawingItems)
             {
                 if (di.IsEntity())
@@ -343,9 +344,11 @@ namespace PartsDesignControl.Command
 
         public void Execute()
         {
+            bool scaled = mNewEntities.Count > 0;
             foreach (DrawingItem di in mEntities)
             {
-                mNewEntities.Add(ScaleEntity(di));
+                if (!scaled)
+                    mNewEntities.Add(ScaleEntity(di));
                 mDrawing.Remove(di);
             }
             foreach (DrawingItem di in mNewEntities)
