@@ -149,12 +149,13 @@ namespace PartsDesignControl.Command.VariableGeometry
         }
 
         /// <summary>
-        /// True when any segment walked by the span touches a non-wrappable mark: the ingress
-        /// of every existing-vertex stop except the first, or the egress of every
-        /// existing-vertex stop except the last, is checked with <see cref="IsNonWrappableMark"/>.
+        /// True when any segment walked by the span touches a non-wrappable mark: the segment
+        /// arriving at every existing-vertex stop except the first, the segment leaving every
+        /// existing-vertex stop except the last, and the segment under any mid-segment stop
+        /// are checked with <see cref="IsNonWrappableMark"/>.
         ///
-        /// The ingress of the start stop and the egress of the end stop lie outside the span
-        /// and are ignored.
+        /// The segment arriving at the start stop and the segment leaving the end stop lie
+        /// outside the span and are ignored.
         /// </summary>
         public bool TouchesNonWrappableMark()
         {
@@ -163,12 +164,25 @@ namespace PartsDesignControl.Command.VariableGeometry
             for (int i = 0; i < stops.Count; i++)
             {
                 SpanStop s = stops[i];
-                if (!s.IsExistingVertex) continue;
+                if (!s.IsExistingVertex)
+                {
+                    Vertex segFrom = Entity.myVerticies[s.SegmentIndex];
+                    Vertex segTo   = Entity.myVerticies[(s.SegmentIndex + 1) % Entity.VertexCount];
+                    if (stops.Count > 1 &&
+                        (IsNonWrappableMark(segFrom.EgressType) || IsNonWrappableMark(segTo.IngressType)))
+                    {
+                        SpanStop capStop = s;
+                        WrapEdgeTrace.Log("Span", () =>
+                            $"TouchesNonWrappableMark: found protected segment[{capStop.SegmentIndex}] under mid-segment stop");
+                        return true;
+                    }
+                    continue;
+                }
 
                 // The segment arriving at a stop lies inside the span unless the stop is the
                 // start; the segment leaving it lies inside unless the stop is the end.
-                bool hasIngressInside = i > 0;
-                bool hasEgressInside  = i < last;
+                bool hasIngressInside = ReverseDirection ? i < last : i > 0;
+                bool hasEgressInside  = ReverseDirection ? i > 0 : i < last;
 
                 if (hasIngressInside && IsNonWrappableMark(s.ExistingVertex.IngressType))
                 {
