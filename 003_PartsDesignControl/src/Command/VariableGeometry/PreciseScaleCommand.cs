@@ -150,12 +150,21 @@ namespace PartsDesignControl.Command.VariableGeometry
 
             try
             {
-                Vertex firstVertex = entity.GetVertexAtPosition(0);
-                path.MoveTo(firstVertex.Position.X, firstVertex.Position.Y);
-
+                // An open outline starts after its gap, so the gap is the segment left out
+                int first = 0;
                 for (int i = 0; i < entity.VertexCount; i++)
                 {
-                    AddSegmentToPath(path, entity, i);
+                    if (entity.GetVertexAtPosition(i).EgressType == VertexType.None)
+                        first = (i + 1) % entity.VertexCount;
+                }
+
+                Vertex firstVertex = entity.GetVertexAtPosition(first);
+                path.MoveTo(firstVertex.Position.X, firstVertex.Position.Y);
+
+                int segmentCount = entity.IsClosed() ? entity.VertexCount : entity.VertexCount - 1;
+                for (int i = 0; i < segmentCount; i++)
+                {
+                    AddSegmentToPath(path, entity, (first + i) % entity.VertexCount);
                 }
 
                 if (entity.IsClosed())
@@ -1107,7 +1116,7 @@ namespace PartsDesignControl.Command.VariableGeometry
                 }
                 else
                 {
-                    float ratio = (float)_smoothnessFactor;
+                    float ratio = 1f;
                     c1Pt = new PointF(startPt.X + tangentStart1X * ratio, startPt.Y + tangentStart1Y * ratio);
                     c2Pt = new PointF(endPt.X + tangentEnd2X * ratio, endPt.Y + tangentEnd2Y * ratio);
                 }
