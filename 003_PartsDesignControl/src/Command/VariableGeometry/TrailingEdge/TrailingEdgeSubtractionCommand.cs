@@ -287,7 +287,6 @@ namespace PartsDesignControl.Command.VariableGeometry.TrailingEdge
 
 													if (firstSubtraction)
 													{
-														bool needToAdd = false;
 														ArrayList newEntities = new ArrayList();
 
 														foreach (DrawingItem di in mNewEntities)
@@ -328,7 +327,6 @@ namespace PartsDesignControl.Command.VariableGeometry.TrailingEdge
 																			resultEntity.CoverageId = newEntity.CoverageId;
 																			newEntities.Add(resultEntity);
 																		}
-																		needToAdd = true;
 																	}
 																	else
 																	{
@@ -340,15 +338,13 @@ namespace PartsDesignControl.Command.VariableGeometry.TrailingEdge
 
 														mNewEntities = newEntities;
 
-														if (!needToAdd)
-														{
-															modifiedEntity.EntityPosition = currentEntity.EntityPosition;
-															modifiedEntity.EntityVector = currentEntity.EntityVector;
-															modifiedEntity.ArtworkPosition = currentEntity.ArtworkPosition;
-															modifiedEntity.ArtworkVector = currentEntity.ArtworkVector;
-															modifiedEntity.CoverageId = currentEntity.CoverageId;
-															mNewEntities.Add(modifiedEntity);
-														}
+														// The modified entity replaces its original whether or not earlier results were trimmed
+														modifiedEntity.EntityPosition = currentEntity.EntityPosition;
+														modifiedEntity.EntityVector = currentEntity.EntityVector;
+														modifiedEntity.ArtworkPosition = currentEntity.ArtworkPosition;
+														modifiedEntity.ArtworkVector = currentEntity.ArtworkVector;
+														modifiedEntity.CoverageId = currentEntity.CoverageId;
+														mNewEntities.Add(modifiedEntity);
 													}
 													else
 													{
