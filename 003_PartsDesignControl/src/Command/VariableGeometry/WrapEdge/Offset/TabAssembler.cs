@@ -173,6 +173,7 @@ public static class TabAssembler
                 {
                     rI = 0f;
                     rO = 0f;
+                    inset = span;
                 }
                 else
                 {
@@ -798,10 +799,11 @@ public static class TabAssembler
 
         int curSeg = startSeg;
         int guard2 = total + 1;
+        bool wrapping = startSeg == endSeg && span.Start.T > span.End.T;
         while (guard2-- > 0)
         {
-            bool atStart = curSeg == startSeg;
-            bool atEnd = curSeg == endSeg;
+            bool atStart = curSeg == startSeg && guard2 == total;
+            bool atEnd = curSeg == endSeg && !(wrapping && atStart);
 
             // Gate: endpoint-zone crossings ALWAYS checked; mid-span crossings
             // only checked when restrictToEndpointZones is false (HasOffsetFold path).
@@ -1326,7 +1328,10 @@ public static class TabAssembler
             float tStart = atStart ? span.Start.T : 0f;
             float tEnd = atEnd ? span.End.T : 1f;
             if (atStart && atEnd && tEnd <= tStart)
+            {
                 tEnd = 1f;
+                atEnd = false;
+            }
             var c = SourceSpanOffsetter.EntitySegmentToCubic(segments[curSeg]);
             arc += CubicArcLengthBetween(c, tStart, tEnd);
             if (atEnd) break;
