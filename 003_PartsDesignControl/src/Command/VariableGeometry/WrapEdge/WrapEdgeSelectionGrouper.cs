@@ -32,6 +32,10 @@ namespace PartsDesignControl.Command.VariableGeometry.WrapEdge
 
         public void Execute()
         {
+            if (mSource != null)
+            {
+                mSource.UniqueId = mGuideClone.GuideSourceUniqueId;
+            }
             mWorld.AddDrawingItem(mGuideClone);
             mSettings?.GetColorizer()?.SetColor(mGuideClone.GetSelectionItem(), mGuideColor);
         }
