@@ -37,7 +37,8 @@ namespace PartsDesignControl.DrawingItems
         public virtual void CalculatePosition()
         {
             RectangleF r = GetBoundingRectangle(false);
-            mLocation = new PointF(r.X, r.Y);            
+            float boxW = 0.018f / mDrawingSettings.GetZoom();
+            mLocation = new PointF(r.X + (r.Width / 2) + (boxW / 2), r.Y + (r.Height / 2) + (boxW / 2));
         }
 
         public override RectangleF GetBoundingRectangle(bool ultraPrecise)
@@ -98,6 +99,7 @@ namespace PartsDesignControl.DrawingItems
             PointF d = new PointF(mousePos.X - mLocation.X, mousePos.Y - mLocation.Y);
             mLocation.X = mLocation.X + d.X;
             mLocation.Y = mLocation.Y + d.Y;
+            mDragLocation = mLocation;
             return d;
         }
 
@@ -111,6 +113,7 @@ namespace PartsDesignControl.DrawingItems
             PointF d = new PointF(mousePos.X - mLocation.X, mousePos.Y - mLocation.Y);
             mLocation.X = mLocation.X + d.X;
             mLocation.Y = mLocation.Y + d.Y;
+            mDragLocation = mLocation;
             return d;
         }
 
@@ -119,6 +122,7 @@ namespace PartsDesignControl.DrawingItems
             PointF d = new PointF(mousePos.X - mLocation.X, mousePos.Y - mLocation.Y);
             mLocation.X = mLocation.X + d.X;
             mLocation.Y = mLocation.Y + d.Y;
+            mDragLocation = mLocation;
             return d;
         }
 
