@@ -84,9 +84,11 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
             }
 
 
-            double cmpValue = testEdge.IsLeft(cmpVert);
-            if (cmpValue < 0) return 1;
-            else if (cmpValue > 0) return -1;
+            MathLib.PointD origin = testEdge.Start;
+            double angle1 = Math.Atan2(testEdge.End.Y - origin.Y, testEdge.End.X - origin.X);
+            double angle2 = Math.Atan2(cmpVert.Y - origin.Y, cmpVert.X - origin.X);
+            if (angle1 < angle2) return -1;
+            else if (angle1 > angle2) return 1;
             else return 0;
         }
     }
