@@ -1312,12 +1312,12 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
             if (newSegments == null || newSegments.Count == 0)
                 return;
 
-            // Remove all vertices in the run except the first one (runStart)
+            // Remove the vertices inside the run; its first (runStart) and end vertex stay
             // Handle wrap-around by rebuilding the vertex list from scratch.
             if (runStart <= runEnd)
             {
-                // Simple contiguous run — remove from runStart+1 to runEnd
-                int removeCount = runEnd - runStart;
+                // Simple contiguous run — remove from runStart+1 to runEnd-1
+                int removeCount = runEnd - runStart - 1;
                 for (int r = 0; r < removeCount && runStart + 1 < entity.VertexCount; r++)
                 {
                     entity.myVerticies.RemoveAt(runStart + 1);
@@ -1326,19 +1326,19 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
             else
             {
                 // Wrap-around run — remove everything from runStart+1 to end,
-                // then from 0 to runEnd (inclusive)
+                // then from 0 to runEnd-1; the run end vertex stays, at index 0
                 for (int r = entity.VertexCount - 1; r > runStart; r--)
                 {
                     entity.myVerticies.RemoveAt(r);
                 }
-                // Now remove from 0 to runEnd
-                for (int r = 0; r <= runEnd; r++)
+                // Now remove from 0 to runEnd-1
+                for (int r = 0; r < runEnd; r++)
                 {
                     // After removing index 0, the next vertex shifts to index 0
                     entity.myVerticies.RemoveAt(0);
                 }
                 // runStart is now one less than where to insert (since we removed from the front)
-                runStart = runStart - (runEnd + 1);
+                runStart = runStart - runEnd;
             }
 
             // Set the first vertex of the new run as the egress for the new Bézier segments
