@@ -60,15 +60,13 @@ namespace PartsDesignControl.DrawingPathLib.Intersection.Implicitization
 					else //BezierEdge
 					{    
 						blnBezierOfPEquationForm = true;
-						px.Register(new double[] { P1.From.X, P1.ControlPoint1.X, P1.ControlPoint2.X, P1.To.X, 1.0, 1.0 },
-							new string[] { "t", "t", "t", "t", "t" },
-							new int[] { 3, 2, 1, 0, 0 });
-						px.MultiplyTermBy(4, -1.0, "x", 1);						
+						px = PolynomialHelper.CubicBezierParametricForm(P1.From.X, P1.ControlPoint1.X, P1.ControlPoint2.X, P1.To.X);
+						px.Register(1.0, "t", 0);
+						px.MultiplyTermBy(px.Arguments.Count - 1, -1.0, "x", 1);						
 
-						py.Register(new double[] { P1.From.Y, P1.ControlPoint1.Y, P1.ControlPoint2.Y, P1.To.Y, 1.0, 1.0},
-							new string[] { "t", "t", "t", "t", "t" },
-							new int[] { 3, 2, 1, 0, 0});
-						py.MultiplyTermBy(4, -1.0, "y", 1);						
+						py = PolynomialHelper.CubicBezierParametricForm(P1.From.Y, P1.ControlPoint1.Y, P1.ControlPoint2.Y, P1.To.Y);
+						py.Register(1.0, "t", 0);
+						py.MultiplyTermBy(py.Arguments.Count - 1, -1.0, "y", 1);						
 					}
 
 					if (Q is LineTransition)
@@ -81,15 +79,13 @@ namespace PartsDesignControl.DrawingPathLib.Intersection.Implicitization
 					}
 					else //BezierEdge
 					{
-						qx.Register(new double[] { Q.From.X, Q1.ControlPoint1.X, Q1.ControlPoint2.X, Q.To.X, 1.0, 1.0},
-							new string[] { "t", "t", "t", "t", "t" },
-							new int[] { 3, 2, 1, 0, 0});
-						qx.MultiplyTermBy(4, -1.0, "x", 1);						
-						qy.Register(new double[] { Q.From.Y, Q1.ControlPoint1.Y, Q1.ControlPoint2.Y, Q.To.Y, 1.0, 1.0},
-							new string[] { "t", "t", "t", "t", "t" },
-							new int[] { 3, 2, 1, 0, 0});
+						qx = PolynomialHelper.CubicBezierParametricForm(Q.From.X, Q1.ControlPoint1.X, Q1.ControlPoint2.X, Q.To.X);
+						qx.Register(1.0, "t", 0);
+						qx.MultiplyTermBy(qx.Arguments.Count - 1, -1.0, "x", 1);						
+						qy = PolynomialHelper.CubicBezierParametricForm(Q.From.Y, Q1.ControlPoint1.Y, Q1.ControlPoint2.Y, Q.To.Y);
+						qy.Register(1.0, "t", 0);
 
-						qy.MultiplyTermBy(4, -1.0, "y", 1);
+						qy.MultiplyTermBy(qy.Arguments.Count - 1, -1.0, "y", 1);
 					}
 
 					if (blnBezierOfPEquationForm == false)
@@ -105,7 +101,10 @@ namespace PartsDesignControl.DrawingPathLib.Intersection.Implicitization
 						}		
 					}
 
-					Intersect(px, py, qx, qy, intersectList);
+					else
+					{
+						Intersect(px, py, qx, qy, intersectList);
+					}
 				}
 			}	
 			return intersectList;
@@ -218,6 +217,7 @@ namespace PartsDesignControl.DrawingPathLib.Intersection.Implicitization
 
                     ArrayList al = new ArrayList();
                     l.GetIntersections(p, al);
+                    intersectList.AddRange(al);
 
                     foreach (IntersectionResult ar in al)
                     {
