@@ -218,6 +218,7 @@ namespace PartsDesignControl
             {
                 // beginning of the chain
                 t.From = mStartVertex;
+                t.To = v;
 
                 // add me to the beginning of the chain, going out
                 mStartVertex.Outgoing = t;
