@@ -429,31 +429,8 @@ namespace PartsDesignControl
                             {
                                 if (vStart.EgressType.IsCurve && vEnd.IngressType.IsCurve)
                                 {
-                                    // Find actual parameter on the curve where it crosses the cut line
-                                    float t = 0.5f; // Start with midpoint
-                                    using (var testPath = new System.Drawing.Drawing2D.GraphicsPath())
-                                    {
-                                        testPath.AddBezier(
-                                            vStart.Position,
-                                            vStart.EgressControlPoint.Position,
-                                            vEnd.IngressControlPoint.Position,
-                                            vEnd.Position);
-                                        using (var matrix = new System.Drawing.Drawing2D.Matrix())
-                                        {
-                                            testPath.Flatten(matrix, 0.001f);
-
-                                            for (int i = 0; i < testPath.PointCount - 1; i++)
-                                            {
-                                                LineF segment = new LineF(testPath.PathPoints[i], testPath.PathPoints[i + 1]);
-                                                if (segment.Intersect(path).Exists)
-                                                {
-                                                    t = (float)i / (testPath.PointCount - 1);
-                                                    t = Math.Max(0.001f, Math.Min(0.999f, t));
-                                                    break;
-                                                }
-                                            }
-                                        }
-                                    }
+                                    // The hit's parameter on the curve, where it crosses the cut line
+                                    float t = Math.Max(0.001f, Math.Min(0.999f, hit.RelativeT));
 
                                     // Split curve at parameter t using De Casteljau's algorithm
                                     PointF p0 = vStart.Position;
