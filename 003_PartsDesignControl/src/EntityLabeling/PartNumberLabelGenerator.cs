@@ -17,7 +17,7 @@ public class PartNumberLabelGenerator : EntityLabelGenerator
 		{
 			uint appVal = e.AppVal1;
 			uint partNumber = (appVal >> 11) & 0x1FFFF;
-			uint suffixIndex = (appVal >> 1) & 0x2FF;
+			uint suffixIndex = (appVal >> 1) & 0x3FF;
 			uint dashFlag = appVal & 1;
 			string suffix = "";
 			if (suffixIndex > 26)
