@@ -18,6 +18,7 @@ public class DXFImporter : FileImporter
     private Dictionary<string, BlockDef> mBlockDefs;
     private Dictionary<string, bool> mLayerVisible;
     private bool mImportText;
+    private HashSet<string> mReferencedBlocks;
 
     public DXFImporter()
     {
@@ -122,6 +123,7 @@ public class DXFImporter : FileImporter
         // Initialize block storage
         mBlockDefs = new Dictionary<string, BlockDef>();
         mLayerVisible = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
+        mReferencedBlocks = new HashSet<string>();
 
         try
         {
@@ -314,6 +316,14 @@ public class DXFImporter : FileImporter
     private static bool NeedsOcsTransform(float extX, float extY, float extZ)
     {
         return !(Math.Abs(extX) < 1e-6f && Math.Abs(extY) < 1e-6f && extZ > 0);
+    }
+
+    private static void MirrorArcAngles(ref float startAngle, ref float endAngle, float extX, float extY, float extZ)
+    {
+        if (!(Math.Abs(extX) < 1e-6f && Math.Abs(extY) < 1e-6f && extZ < 0)) return;
+        float s = startAngle;
+        startAngle = 180f - endAngle;
+        endAngle = 180f - s;
     }
 
     private void OcsToWcsVertices(List<PointF> vertices, float extX, float extY, float extZ)
@@ -637,6 +647,7 @@ public class DXFImporter : FileImporter
             var blockDef = kvp.Value;
             if (string.IsNullOrEmpty(blockDef.XrefPath)) continue; // Not an Xref
             if (blockDef.Entities.Count < 5) continue; // Skip trivially small blocks
+            if (mReferencedBlocks != null && mReferencedBlocks.Contains(kvp.Key)) continue;
 
             // At depth 0, insert this block with identity transform
             int depth = 0;
@@ -713,6 +724,7 @@ public class DXFImporter : FileImporter
         var polyBulges = new List<float>();
         float polyVx = 0, polyVy = 0;
         float hatchPendingBulge = 0;
+        bool hatchInSeeds = false;
         // Pending edge of an edge-based boundary path
         float edgeStartX = 0, edgeStartY = 0;
         float edgeEndX = 0, edgeEndY = 0;
@@ -795,6 +807,7 @@ public class DXFImporter : FileImporter
                                 if (isArc)
                                 {
                                     OcsToWcs(ref arcCx, ref arcCy, entExtX, entExtY, entExtZ);
+                                    MirrorArcAngles(ref arcStart, ref arcEnd, entExtX, entExtY, entExtZ);
                                 }
                                 // CIRCLE
                                 if (isCircle)
@@ -917,7 +930,11 @@ public class DXFImporter : FileImporter
                                 OcsToWcs(ref lineCx, ref lineCy, entExtX, entExtY, entExtZ);
                                 OcsToWcs(ref lineCx2, ref lineCy2, entExtX, entExtY, entExtZ);
                             }
-                            if (isArc) OcsToWcs(ref arcCx, ref arcCy, entExtX, entExtY, entExtZ);
+                            if (isArc)
+                            {
+                                OcsToWcs(ref arcCx, ref arcCy, entExtX, entExtY, entExtZ);
+                                MirrorArcAngles(ref arcStart, ref arcEnd, entExtX, entExtY, entExtZ);
+                            }
                             if (isCircle) OcsToWcs(ref circleCx, ref circleCy, entExtX, entExtY, entExtZ);
                             if (isEllipse)
                             {
@@ -1124,6 +1141,7 @@ public class DXFImporter : FileImporter
                             polyBulges.Clear();
                             polyVx = 0;
                             hatchPendingBulge = 0;
+                            hatchInSeeds = false;
                             hatchCurrentEntity = null;
                             break;
                         case "INSERT":
@@ -1147,6 +1165,15 @@ public class DXFImporter : FileImporter
                         case "SEQEND":
                             if (isPOLY && curEntity != null)
                             {
+                                if (isClosed && Math.Abs(prevBulge) > 1e-6f && curEntity.VertexCount > 1)
+                                {
+                                    var closeBeziers = GeometryConversion.BulgeToMultiBezier(
+                                        curEntity.myVerticies[curEntity.myVerticies.Count - 1].Position,
+                                        curEntity.myVerticies[0].Position, prevBulge);
+                                    foreach (var (bc1, bc2, bc3, bc) in closeBeziers)
+                                        curEntity.AddCurve(bc1, bc2, bc3, bc);
+                                    curEntity.myVerticies[curEntity.myVerticies.Count - 1].Position = curEntity.myVerticies[0].Position;
+                                }
                                 // Apply the POLYLINE's OCS-to-WCS transform before finalizing
                                 OcsToWcsEntity(curEntity, polyExtX, polyExtY, polyExtZ);
                                 if (isClosed) curEntity.Loop();
@@ -1423,6 +1450,7 @@ public class DXFImporter : FileImporter
                             switch (key)
                             {
                                 case 91: TryParseInt(val, out hatchNumPaths); break;
+                                case 98: hatchInSeeds = true; break; // Seed point count
                                 case 92: // Boundary path type flags - starts a new path
                                     if (hatchCurrentEntity != null)
                                     {
@@ -1459,11 +1487,13 @@ public class DXFImporter : FileImporter
                                     }
                                     break;
                                 case 10: // Line start X, arc center X or polyline vertex X
+                                    if (hatchInSeeds) break;
                                     if ((curHatchPathType & 2) != 0) TryParseFloat(val, out polyVx);
                                     else if (hatchEdgeType == 1) TryParseFloat(val, out edgeStartX);
                                     else if (hatchEdgeType == 2) TryParseFloat(val, out arcCx2);
                                     break;
                                 case 20: // Line start Y, arc center Y or polyline vertex Y
+                                    if (hatchInSeeds) break;
                                     if ((curHatchPathType & 2) != 0)
                                     {
                                         TryParseFloat(val, out polyVy);
@@ -1708,6 +1738,7 @@ public class DXFImporter : FileImporter
                     var beziers = GeometryConversion.BulgeToMultiBezier(vertices[i], vertices[next], bulge);
                     if (beziers.Count > 0)
                     {
+                        if (i > 0 && Math.Abs(allBulges[i - 1]) <= 1e-6f) entity.AddVertex(vertices[i].X, vertices[i].Y);
                         foreach (var (bc1, bc2, bc3, bc) in beziers)
                             entity.AddCurve(bc1, bc2, bc3, bc);
                     }
@@ -1829,12 +1860,13 @@ public class DXFImporter : FileImporter
                 {
                     float bulge = i < polyBulges.Count ? polyBulges[i] : 0f;
                     int next = (i + 1) % polyVertices.Count;
-                    if (Math.Abs(bulge) > 1e-6f && next < polyVertices.Count && i < polyVertices.Count - 1)
+                    if (Math.Abs(bulge) > 1e-6f && next < polyVertices.Count)
                     {
                         // Bulge arc: convert to Bezier using multi-segment support
                         var beziers = GeometryConversion.BulgeToMultiBezier(polyVertices[i], polyVertices[next], bulge);
                         if (beziers.Count > 0)
                         {
+                            if (i > 0 && (i - 1 >= polyBulges.Count || Math.Abs(polyBulges[i - 1]) <= 1e-6f)) hatchEntity.AddVertex(polyVertices[i].X, polyVertices[i].Y);
                             foreach (var (bc1, bc2, bc3, bc) in beziers)
                                 hatchEntity.AddCurve(bc1, bc2, bc3, bc);
                         }
@@ -1912,6 +1944,7 @@ public class DXFImporter : FileImporter
         try
         {
             if (string.IsNullOrEmpty(blockName)) return;
+            mReferencedBlocks?.Add(blockName);
             // Prevent infinite recursion from malformed DXF files
             if (depth > 10) return;
             if (mBlockDefs != null && mBlockDefs.ContainsKey(blockName))
@@ -1960,7 +1993,7 @@ public class DXFImporter : FileImporter
                                 {
                                     float tvx = TransformBlockX(v.X, v.Y, baseX, baseY, scaleX, scaleY, cosR, sinR, x);
                                     float tvy = TransformBlockY(v.X, v.Y, baseX, baseY, scaleX, scaleY, cosR, sinR, y);
-                                    transformedVerts.Add(new PointF(tvx, tvy));
+                                    transformedVerts.Add(new PointF(tvx * factor, tvy * factor));
                                 }
                                 // Copy bulges (non-uniform scaling may distort arc shape, but perpendicular-to-chord distances scale proportionally)
                                 var transformedBulges = new List<float>(beDef.Bulges ?? new List<float>());
