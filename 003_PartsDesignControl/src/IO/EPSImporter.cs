@@ -132,8 +132,9 @@ namespace PartsDesignControl.IO
             {
                 throw;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                settings.NotifyUser("Unable to import the EPS file.\n" + ex.Message, true);
             }
         }
 
@@ -231,7 +232,7 @@ namespace PartsDesignControl.IO
 
                 if (bbFlag && !setupFlag)
                 {
-                    if (line.Contains(" scale") || line.Contains(" sc"))
+                    if (line.Contains(" sc") && !line.Contains(" scale"))
                     {
                         string[] elements = line.Split(' ');
                         string pred = line.Contains("scale") ? "scale" : "sc";
@@ -490,7 +491,7 @@ namespace PartsDesignControl.IO
                                             if (!justClosed && entity != null)
                                             {
                                                 TranslateClosePath(ref d, ref entity, ref justClosed,
-                                                    isGroupingOn || isCompoundOn, ref entitiesToGroup,
+                                                    isGroupingOn && !isCompoundOn, ref entitiesToGroup,
                                                     ref compoundEntities, isCompoundOn, settings);
                                             }
                                             break;
@@ -500,7 +501,7 @@ namespace PartsDesignControl.IO
                                             if (!justClosed && entity != null)
                                             {
                                                 TranslateEndPath(ref d, ref entity, ref justClosed,
-                                                    isGroupingOn || isCompoundOn, ref entitiesToGroup,
+                                                    isGroupingOn && !isCompoundOn, ref entitiesToGroup,
                                                     ref compoundEntities, isCompoundOn);
                                             }
                                             break;
@@ -1154,16 +1155,16 @@ namespace PartsDesignControl.IO
                 {
                     d.Add(c);
                     justClosed = true;
+                }
 
-                    if (isGroupingOn && !entitiesToGroup.Contains(c))
-                    {
-                        entitiesToGroup.Add(c);
-                    }
+                if (isGroupingOn && !entitiesToGroup.Contains(c))
+                {
+                    entitiesToGroup.Add(c);
+                }
 
-                    if (isCompoundOn && !compoundEntities.Contains(c))
-                    {
-                        compoundEntities.Add(c);
-                    }
+                if (isCompoundOn && !compoundEntities.Contains(c))
+                {
+                    compoundEntities.Add(c);
                 }
             }
             c = null;
@@ -1187,16 +1188,16 @@ namespace PartsDesignControl.IO
                 if (!d.DrawingItemsList.Contains(c))
                 {
                     d.Add(c);
+                }
 
-                    if (isGroupingOn && !entitiesToGroup.Contains(c))
-                    {
-                        entitiesToGroup.Add(c);
-                    }
+                if (isGroupingOn && !entitiesToGroup.Contains(c))
+                {
+                    entitiesToGroup.Add(c);
+                }
 
-                    if (isCompoundOn && !compoundEntities.Contains(c))
-                    {
-                        compoundEntities.Add(c);
-                    }
+                if (isCompoundOn && !compoundEntities.Contains(c))
+                {
+                    compoundEntities.Add(c);
                 }
             }
             c = null;
