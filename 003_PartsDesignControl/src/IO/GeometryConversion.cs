@@ -420,7 +420,7 @@ public static class GeometryConversion {
     float endAngleDeg = (float)(Math.Atan2(tangentPt2.Y - centerY, tangentPt2.X - centerX) * RAD2DEG);
 
     // Determine direction based on cross product
-    bool ccw = (v1x * v2y - v1y * v2x) > 0;
+    bool ccw = (v1x * v2y - v1y * v2x) < 0;
 
     var beziers = ArcToBezier(
         (float)centerX, (float)centerY, radius,
