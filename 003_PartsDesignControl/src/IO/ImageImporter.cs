@@ -178,21 +178,21 @@ namespace PartsDesignControl.IO
         /// <inheritdoc/>
         public void Open(string filename, Drawing d, DrawingSettings settings, CancellationToken ct)
         {
-            Open(filename, d, settings, ct, true, false, false);
+            Open(filename, d, settings, ct, true, false, mFlipHorizontal);
         }
 
         /// <inheritdoc/>
         public void Open(string filename, Drawing d, DrawingSettings settings,
             CancellationToken ct, bool selectAll)
         {
-            Open(filename, d, settings, ct, selectAll, false, false);
+            Open(filename, d, settings, ct, selectAll, false, mFlipHorizontal);
         }
 
         /// <inheritdoc/>
         public void Open(string filename, Drawing d, DrawingSettings settings,
             CancellationToken ct, bool selectAll, bool importText)
         {
-            Open(filename, d, settings, ct, selectAll, importText, false);
+            Open(filename, d, settings, ct, selectAll, importText, mFlipHorizontal);
         }
 
         /// <inheritdoc/>
@@ -218,7 +218,7 @@ namespace PartsDesignControl.IO
         /// <inheritdoc/>
         public void Open(StreamReader f, Drawing d, DrawingSettings settings, CancellationToken ct)
         {
-            Open(f, d, settings, ct, true, false, false);
+            Open(f, d, settings, ct, true, false, mFlipHorizontal);
         }
 
         /// <inheritdoc/>
@@ -681,7 +681,7 @@ namespace PartsDesignControl.IO
             }
 
             // Step 3: Double Thresholding and Hysteresis Tracking
-            float highThreshold = Math.Min(this.mThreshold * 1.5f, 180f); // Upper hysteresis edge point
+            float highThreshold = Math.Min(this.mThreshold * 1.5f, 255f - 128f); // Upper hysteresis edge point
             float lowThreshold = highThreshold * this.mCannyLowRatio;    // Lower continuous edge point
 
             byte[] state = new byte[w * h]; // 0: unvisited/none, 1: weak candidate, 2: strong edge
