@@ -113,11 +113,11 @@ public class LineD:Intersectable
 
 	public override RectangleF GetBoundingBox()
 	{
-		int x = (int)Math.Min(this.mStart.X, this.mEnd.X);
-		int x2 = (int)Math.Max(this.mStart.X, this.mEnd.X);
-		int y = (int)Math.Min(this.mStart.Y, this.mEnd.Y);
-		int y2 = (int)Math.Max(this.mStart.Y, this.mEnd.Y);
-		return new Rectangle(x, y, x2 - x, y2 - y);
+		double x = Math.Min(this.mStart.X, this.mEnd.X);
+		double x2 = Math.Max(this.mStart.X, this.mEnd.X);
+		double y = Math.Min(this.mStart.Y, this.mEnd.Y);
+		double y2 = Math.Max(this.mStart.Y, this.mEnd.Y);
+		return new RectangleF((float)x, (float)y, (float)(x2 - x), (float)(y2 - y));
 	}
 
 	public bool GetIntersections(LineD l, ArrayList intersectionPoints)
