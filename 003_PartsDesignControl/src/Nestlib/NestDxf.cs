@@ -10,7 +10,7 @@ public class PrlgmApi
 	public static extern int NPrlgmInitGridGeneration();
 
 	[DllImport("n64dll.dll", CallingConvention = CallingConvention.Cdecl)]
-	public static extern int NPrlgmPerformGridGeneration(ref char PartName, double SeperationDist, double Resolution,
+	public static extern int NPrlgmPerformGridGeneration([MarshalAs(UnmanagedType.LPStr)] string PartName, double SeperationDist, double Resolution,
 		ref double FirstAngle, ref double FirstXMatrix, ref double FirstYMatrix, ref double SecondAngle, ref double SecondXMatrix,
 		ref double SecondYMatrix, ref double HorizPitchX, ref double HorizPitchY, ref double VertPitchX, ref double VertPitchY,
 		ref double PrlgmUtil);
@@ -80,7 +80,7 @@ public class ProfApi
 		ref double StartPointX, ref double StartPointY, ref double StartAngle, ref double IncludedAngle);
 
 	[DllImport("n64dll.dll", CallingConvention = CallingConvention.Cdecl)]
-	public static extern int NFindBoundaryProfile(ref int[] ProfileArray, int n);
+	public static extern int NFindBoundaryProfile(int[] ProfileArray, int n);
 
 	[DllImport("n64dll.dll", CallingConvention = CallingConvention.Cdecl)]
 	public static extern void NValidateProfile(int h);
