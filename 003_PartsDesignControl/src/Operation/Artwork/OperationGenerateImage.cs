@@ -106,8 +106,8 @@ public class OperationGenerateImage : Operation
 
                 if (spec.Center)
                 {
-                    off_x = (spec.Width - srcRect.Width * scale_x) / 2; // horizontal offset
-                    off_y = (spec.Height - srcRect.Height * scale_y) / 2; // vertical offset
+                    off_x = ((cx + 2) - srcRect.Width * scale_x) / 2; // horizontal offset
+                    off_y = (cy - srcRect.Height * scale_y) / 2; // vertical offset
                     tran_x = (-srcRect.Left * scale_x) + off_x; // translate origin
                     tran_y = ((-srcRect.Bottom) * scale_y) - off_y;
                 }
