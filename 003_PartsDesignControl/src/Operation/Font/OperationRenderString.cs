@@ -239,7 +239,7 @@ namespace PartsDesignControl.Operation.Font
                     if (convexUp)
                     {
                         // Centered at pi (180 deg)
-                        outAngle = (float)(Math.PI - totalAngle / 2.0 + tBlend * totalAngle);
+                        outAngle = (float)(Math.PI + totalAngle / 2.0 - tBlend * totalAngle);
                         
                         float rOffset = bounds.Right - src[i].X; 
                         float r = R + rOffset;
@@ -252,7 +252,7 @@ namespace PartsDesignControl.Operation.Font
                     else
                     {
                         // Centered at 0 deg
-                        outAngle = (float)(totalAngle / 2.0 - tBlend * totalAngle);
+                        outAngle = (float)(-totalAngle / 2.0 + tBlend * totalAngle);
                         
                         float rOffset = src[i].X - bounds.Left;
                         float r = R + rOffset;
@@ -725,7 +725,7 @@ namespace PartsDesignControl.Operation.Font
                     float outAngle;
                     if (convexUp)
                     {
-                        outAngle = (float)(Math.PI - totalAngle / 2.0 + t * totalAngle);
+                        outAngle = (float)(Math.PI + totalAngle / 2.0 - t * totalAngle);
                         float rOffset = bounds.Right - srcPoints[i].X;
                         dstPoints[i] = new PointF(
                             cx + (radiusX + rOffset) * (float)Math.Cos(outAngle),
@@ -733,7 +733,7 @@ namespace PartsDesignControl.Operation.Font
                     }
                     else
                     {
-                        outAngle = (float)(totalAngle / 2.0 - t * totalAngle);
+                        outAngle = (float)(-totalAngle / 2.0 + t * totalAngle);
                         float rOffset = srcPoints[i].X - bounds.Left;
                         dstPoints[i] = new PointF(
                             cx + (radiusX + rOffset) * (float)Math.Cos(outAngle),
