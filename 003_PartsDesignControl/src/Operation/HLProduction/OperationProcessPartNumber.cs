@@ -55,7 +55,7 @@ namespace PartsDesignControl.Operation.HLProduction
 						Entity ent = (Entity)di;
 
 						Regex r = new Regex( "[H]([0-9][0-9][0-9][0-9][0-9]*)([A-Z])?([A-Z])?(-1)*" );
-						Regex r2 = new Regex( "([0-9]*)" );
+						Regex r2 = new Regex( "([0-9]+)" );
 
 						pn = pn.ToUpper();
 
@@ -81,7 +81,7 @@ namespace PartsDesignControl.Operation.HLProduction
 							
 							ent.AppVal1 = 0;
 							ent.AppVal1 = ((partNum & 0x1FFFF) << 11);
-							ent.AppVal1 += ((subPm & 0x2FF) << 1);
+							ent.AppVal1 += ((subPm & 0x3FF) << 1);
 							ent.AppVal1 += revision;
 
 							ent.AppVal2 = (uint)++countVal2;
