@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace PartsDesignControl.Operation.IO
 {
     public class OperationWriteEPSFile : Operation
@@ -60,21 +62,21 @@ namespace PartsDesignControl.Operation.IO
                                         writer.WriteLine(" 73");
                                         writer.WriteLine("4");
                                         writer.WriteLine(" 10");
-                                        writer.WriteLine(((seg.GetStartVertex().Position.X * factor)));
+                                        writer.WriteLine(((seg.GetStartVertex().Position.X * factor)).ToString(CultureInfo.InvariantCulture));
                                         writer.WriteLine(" 20");
-                                        writer.WriteLine(((seg.GetStartVertex().Position.Y * factor)));
+                                        writer.WriteLine(((seg.GetStartVertex().Position.Y * factor)).ToString(CultureInfo.InvariantCulture));
                                         writer.WriteLine(" 10");
-                                        writer.WriteLine(((seg.GetStartVertex().EgressControlPoint.Position.X * factor)));
+                                        writer.WriteLine(((seg.GetStartVertex().EgressControlPoint.Position.X * factor)).ToString(CultureInfo.InvariantCulture));
                                         writer.WriteLine(" 20");
-                                        writer.WriteLine(((seg.GetStartVertex().EgressControlPoint.Position.Y * factor)));
+                                        writer.WriteLine(((seg.GetStartVertex().EgressControlPoint.Position.Y * factor)).ToString(CultureInfo.InvariantCulture));
                                         writer.WriteLine(" 10");
-                                        writer.WriteLine(((seg.GetEndVertex().IngressControlPoint.Position.X * factor)));
+                                        writer.WriteLine(((seg.GetEndVertex().IngressControlPoint.Position.X * factor)).ToString(CultureInfo.InvariantCulture));
                                         writer.WriteLine(" 20");
-                                        writer.WriteLine(((seg.GetEndVertex().IngressControlPoint.Position.Y * factor)));
+                                        writer.WriteLine(((seg.GetEndVertex().IngressControlPoint.Position.Y * factor)).ToString(CultureInfo.InvariantCulture));
                                         writer.WriteLine(" 10");
-                                        writer.WriteLine(((seg.GetEndVertex().Position.X * factor)));
+                                        writer.WriteLine(((seg.GetEndVertex().Position.X * factor)).ToString(CultureInfo.InvariantCulture));
                                         writer.WriteLine(" 20");
-                                        writer.WriteLine(((seg.GetEndVertex().Position.Y * factor)));
+                                        writer.WriteLine(((seg.GetEndVertex().Position.Y * factor)).ToString(CultureInfo.InvariantCulture));
                                     }
                                     else
                                     {
@@ -83,54 +85,25 @@ namespace PartsDesignControl.Operation.IO
                                         writer.WriteLine("  8");
                                         writer.WriteLine("0");
                                         writer.WriteLine(" 10");
-                                        writer.WriteLine((factor * (seg.GetStartVertex().Position.X)));
+                                        writer.WriteLine((factor * (seg.GetStartVertex().Position.X)).ToString(CultureInfo.InvariantCulture));
                                         writer.WriteLine(" 20");
-                                        writer.WriteLine((factor * (seg.GetStartVertex().Position.Y)));
+                                        writer.WriteLine((factor * (seg.GetStartVertex().Position.Y)).ToString(CultureInfo.InvariantCulture));
                                     }
 
                                     lastVertex = seg.GetEndVertex();
                                 }
 
-                                if (entity.VertexCount > 1)
+                                // A closed outline's last segment, line or curve, already came back to its first vertex.
+                                if (entity.VertexCount > 1 && lastVertex.EgressType != VertexType.Curve)
                                 {
-                                    if (lastVertex.EgressType == VertexType.Curve)
-                                    {
-                                        writer.WriteLine("  0");
-                                        writer.WriteLine("SPLINE");
-                                        writer.WriteLine("  8");
-                                        writer.WriteLine("0");
-                                        writer.WriteLine(" 71");
-                                        writer.WriteLine("3");
-                                        writer.WriteLine(" 73");
-                                        writer.WriteLine("4");
-                                        writer.WriteLine(" 10");
-                                        writer.WriteLine(lastVertex.Position.X * factor);
-                                        writer.WriteLine(" 20");
-                                        writer.WriteLine(lastVertex.Position.Y * factor);
-                                        writer.WriteLine(" 10");
-                                        writer.WriteLine(lastVertex.EgressControlPoint.Position.X * factor);
-                                        writer.WriteLine(" 20");
-                                        writer.WriteLine(lastVertex.EgressControlPoint.Position.Y * factor);
-                                        writer.WriteLine(" 10");
-                                        writer.WriteLine(lastVertex.IngressControlPoint.Position.X * factor);
-                                        writer.WriteLine(" 20");
-                                        writer.WriteLine(lastVertex.IngressControlPoint.Position.Y * factor);
-                                        writer.WriteLine(" 10");
-                                        writer.WriteLine(lastVertex.Position.X * factor);
-                                        writer.WriteLine(" 20");
-                                        writer.WriteLine(lastVertex.Position.Y * factor);
-                                    }
-                                    else
-                                    {
-                                        writer.WriteLine("  0");
-                                        writer.WriteLine("VERTEX");
-                                        writer.WriteLine("  8");
-                                        writer.WriteLine("0");
-                                        writer.WriteLine(" 10");
-                                        writer.WriteLine(factor * lastVertex.Position.X);
-                                        writer.WriteLine(" 20");
-                                        writer.WriteLine(factor * lastVertex.Position.Y);
-                                    }
+                                    writer.WriteLine("  0");
+                                    writer.WriteLine("VERTEX");
+                                    writer.WriteLine("  8");
+                                    writer.WriteLine("0");
+                                    writer.WriteLine(" 10");
+                                    writer.WriteLine((factor * lastVertex.Position.X).ToString(CultureInfo.InvariantCulture));
+                                    writer.WriteLine(" 20");
+                                    writer.WriteLine((factor * lastVertex.Position.Y).ToString(CultureInfo.InvariantCulture));
                                 }
 
                                 writer.WriteLine("  0");
