@@ -149,7 +149,9 @@ namespace PartsDesignControl.Operation
       if ((selection.Count() == 1) && (selCount == 2))//one line entered
       {
         var pair = new ArrayList();
-        pair.Add(new DrawingItem[] { (Entity)worldEntities[0], (Entity)worldEntities[1] });
+        pair.Add(new DrawingItem[] {
+          worldEntities[0] is Group g0 ? GetOpenEntityInGroup(g0) : (Entity)worldEntities[0],
+          worldEntities[1] is Group g1 ? GetOpenEntityInGroup(g1) : (Entity)worldEntities[1] });
         return pair;
       }
       ArrayList openEntitiesList = new ArrayList();
@@ -243,7 +245,7 @@ namespace PartsDesignControl.Operation
         return pair;
       }
       var single = new ArrayList();
-      single.Add(new DrawingItem[] { (Entity)worldEntities[0] });
+      single.Add(new DrawingItem[] { worldEntities[0] is Group group ? GetOpenEntityInGroup(group) : (Entity)worldEntities[0] });
       return single;
     }
 
