@@ -59,6 +59,23 @@ namespace PartsDesignControl.Operation
                 }
             }
 
+            // Remember items that already had fewer than three points before this operation
+            var openBefore = new HashSet<DrawingItem>();
+            foreach (DrawingItem openItem in world.EditablesList.ToList())
+            {
+                if (openItem is Group openGroup)
+                {
+                    foreach (DrawingItem openMember in openGroup.GetEditables())
+                    {
+                        if (openMember.GetPoints().Count() < 3) openBefore.Add(openMember);
+                    }
+                }
+                else if (openItem.GetPoints().Count() < 3)
+                {
+                    openBefore.Add(openItem);
+                }
+            }
+
             NestedCommandCommand nestedCommand = new NestedCommandCommand("Delete Open Entity");
 
             // Delete segments first (using positions, not references that might become stale)
@@ -179,7 +196,7 @@ namespace PartsDesignControl.Operation
                     // Check entities within groups
                     foreach (DrawingItem member in group.GetEditables().ToList())
                     {
-                        if (member.GetPoints().Count() < 3)
+                        if (member.GetPoints().Count() < 3 && !openBefore.Contains(member))
                         {
                             group.Remove(member.GetSelectionItem());
                         }
@@ -188,7 +205,7 @@ namespace PartsDesignControl.Operation
                 else
                 {
                     // Check standalone entities
-                    if (item.GetPoints().Count() < 3)
+                    if (item.GetPoints().Count() < 3 && !openBefore.Contains(item))
                     {
                         world.Remove(item);
                         world.RemoveEditable(item);
