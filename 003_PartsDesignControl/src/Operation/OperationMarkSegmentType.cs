@@ -11,10 +11,12 @@ namespace PartsDesignControl.Operation
     {
         #region Methods - Private
         protected VertexType mSegmentType;
+		private readonly VertexType mInitialSegmentType;
 
 		public OperationMarkSegmentType(VertexType segmentType)
 		{
 			mSegmentType = segmentType;
+			mInitialSegmentType = segmentType;
 		}
 
 		public override void OnDragBoxDone(DrawingSettings settings, Drawing world, RectangleF selectionRectangle)
@@ -86,7 +88,7 @@ namespace PartsDesignControl.Operation
 
 		public override Operation.OperationType Execute(params object[] args)
 		{
-			mSegmentType = GetSettings().GetWrapDirection();
+			mSegmentType = mInitialSegmentType ?? GetSettings().GetWrapDirection();
 			OnClickMark();
 			return base.Execute(args);
 		}
