@@ -26,11 +26,11 @@ namespace PartsDesignControl.Operation
             {
                 foreach (DrawingItem di in di_i.GetEditables())
                 {
-                    if (di_i.IsEntity())
+                    if (di.IsEntity())
                     {
-                        if (!di_i.GetSelectionItem().IsGrouping())
+                        if (!di.GetSelectionItem().IsGrouping())
                         {
-                            ((Entity)di_i).Normalize();
+                            ((Entity)di).Normalize();
                         }
                     }
                 }
