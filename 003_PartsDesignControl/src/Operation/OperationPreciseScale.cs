@@ -428,16 +428,15 @@ namespace PartsDesignControl.Operation {
                         ungroupCommand.AddGrouping(group);
                     }
                     ungroupCommand.Execute();
+                    GetWorld().CommandStack.Add(ungroupCommand);
                     
                     // Step 3: Clear selection and select the specific item
                     Selection newSelection = GetWorld().GetSelection();
                     newSelection.RemoveAll(true);
                     
-                    // Step 4: Select the first available item from our collected items
-                    // Priority: select entities first, then other items
-                    if (allSelectedItems.Count > 0)
+                    // Step 4: Select all items collected from the original selection
+                    foreach (SelectionItem itemToSelect in allSelectedItems)
                     {
-                        SelectionItem itemToSelect = allSelectedItems.FirstOrDefault(item => item.IsEntity()) ?? allSelectedItems[0];
                         newSelection.Add(itemToSelect, true);
                     }
                     
