@@ -343,7 +343,7 @@ namespace PartsDesignControl.Operation.Positioning.Nesting.Nestlib
         public static extern int NSetParamsSetCPGBladeWidth(double bladeWidth);
 
         [DllImport("n64dll.dll", EntryPoint = "NGetUnTwistPtsFromTwistPts", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int NGetUnTwistPtsFromTwistPts(double twistX, double twistY, double unTwistX, double unTwistY);
+        public static extern int NGetUnTwistPtsFromTwistPts(double twistX, double twistY, out double unTwistX, out double unTwistY);
 
         [DllImport("n64dll.dll", EntryPoint = "NAddSheetInfo2", CallingConvention = CallingConvention.Cdecl)]
         public static extern int NAddSheetInfo2(string SheetName, int Quantity, NestType TypeOfNesting, Bool IfRectangular, double Length, double Width, Bool IfLocalAreaNest, double LocalXMin, double LocalYMin, double LocalXMax, double LocalYMax, NestingCorner StartingCorner, NestingDirection NestDirection, GrainDirection GrainDirection, Bool IfUniformCollar, double[] collar, Bool IfHolesOverlap, int LeadInOutType);
