@@ -71,6 +71,8 @@ namespace PartsDesignControl.Operation.VariableGeometry
                 {
                     GetWorld().AddDrawingItem(ent);
                 }
+                mMajor = null;
+                mMinor = null;
             }
         }
 
