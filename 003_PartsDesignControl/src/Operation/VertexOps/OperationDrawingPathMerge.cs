@@ -310,7 +310,6 @@ namespace PartsDesignControl.Operation.VertexOps
                     GetWorld().GetSelection().Add(entity.GetSelectionItem(), true);
                     GetSettings().GetColorizer().SetColor(entity.GetSelectionItem(), GetSettings().GetColorizer().GetSelectedEntityColor());
                 }
-                GetHistory().Add(mNestedCommand);
                 ClearPaths();
                 Reset();
             }
