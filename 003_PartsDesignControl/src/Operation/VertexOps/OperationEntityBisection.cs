@@ -103,8 +103,8 @@ namespace PartsDesignControl.Operation.VertexOps
                     System.Drawing.RectangleF rectangleF = item4.GetBoundingRectangle(true);
                     if (bisectionType == OperationEntityBisection.BisectionType.Horizontal)
                     {
-                        float num3 = System.Math.Abs(boundsCenter.Y - rectangleF.Bottom);
-                        float num4 = System.Math.Abs(boundsCenter.Y - rectangleF.Top);
+                        float num3 = System.Math.Abs(boundsCenter.Y + num2 - rectangleF.Bottom);
+                        float num4 = System.Math.Abs(boundsCenter.Y + num2 - rectangleF.Top);
                         if (num3 > num4)
                         {
                             selection.Add(item4.GetSelectionItem(), true);
@@ -116,8 +116,8 @@ namespace PartsDesignControl.Operation.VertexOps
                     }
                     else
                     {
-                        float num5 = System.Math.Abs(boundsCenter.X - rectangleF.Left);
-                        float num6 = System.Math.Abs(boundsCenter.X - rectangleF.Right);
+                        float num5 = System.Math.Abs(boundsCenter.X + num2 - rectangleF.Left);
+                        float num6 = System.Math.Abs(boundsCenter.X + num2 - rectangleF.Right);
                         if (num5 > num6)
                         {
                             selection.Add(item4.GetSelectionItem(), true);
