@@ -304,7 +304,8 @@ namespace PartsDesignControl.Operation.VertexOps
             {
                 FreePointPick candidate = ProjectMouseToOutline(settings, world, mx, my);
                 FreePointPick target = mDragArmedPick == 1 ? mSecondPick : mFirstPick;
-                if (candidate != null && target != null && candidate.Entity == target.Entity)
+                if (candidate != null && target != null && candidate.Entity == target.Entity &&
+                    ClassifyPickRejection(candidate) == null)
                 {
                     if (mDragArmedPick == 1)
                     {
