@@ -51,7 +51,7 @@ namespace PartsDesignControl.Operation.Visualization
                     mbb.br = currentBounds;
                     mbb.Length = currentBounds.Width;
                     mbb.Width = currentBounds.Height;
-                    return OperationType.OneTimeOperation;
+                    goto applyMargins;
                 }
 
                 // Update world set size (preserve useViewbox setting for scaling behavior)
@@ -101,6 +101,7 @@ namespace PartsDesignControl.Operation.Visualization
                 
                 // Apply margins if provided
                 // All parameters are optional - default to 0 if not provided
+                applyMargins:
                 if (args.Length >= 4)
                 {
                     // TopMargin
