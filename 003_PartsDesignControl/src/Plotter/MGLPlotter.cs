@@ -283,9 +283,9 @@ public class MGLPlotter : AbstractWindowsRAWPlotter
         if (!string.IsNullOrEmpty(printerName))
         {
             var suffix = printerName.Replace("Mimaki", "", StringComparison.OrdinalIgnoreCase);
-            if (int.TryParse(suffix, out int ordinal) && ordinal >= 0 && ordinal < discoveredDevices.Count)
+            if (int.TryParse(suffix, out int ordinal) && ordinal >= 1 && ordinal <= discoveredDevices.Count)
             {
-                return discoveredDevices[ordinal];
+                return discoveredDevices[ordinal - 1];
             }
         }
 
