@@ -141,6 +141,10 @@ namespace DAP.Tests
                 Assert.Empty(Entities(form));
                 Run(form, "undo");
                 Assert.Equal(2, Entities(form).Count);
+                List<Entity> shapes = Entities(form);
+                D(form).GetSelection().Add(shapes[0].GetVertexAtPosition(1).GetSelectionItem(), true);
+                Run(form, "Delete Selection", "undo", "redo", "undo");
+                Assert.Equal(shapes, Entities(form));
                 Run(form, "Select All", "Cut");
                 Assert.Empty(Entities(form));
                 Run(form, "Paste");
@@ -224,6 +228,13 @@ namespace DAP.Tests
                 Assert.Equal(new[] { new PointF(3, 2), new PointF(1, 2), new PointF(1, 1), new PointF(3, 1) }, open.myVerticies.Select(v => Round(v.Position)));
                 Run(form, "undo");
                 Assert.True(Entities(form).Single().IsClosed());
+                Entity line = new Entity(form.GetDesignControl());
+                line.AddVertex(new Vertex(line, 5, 1));
+                line.AddVertex(new Vertex(line, 5, 2));
+                D(form).Add(line);
+                D(form).AddEditable(line);
+                Run(form, OpenRightSide);
+                Assert.Contains(line, Entities(form));
             }
         }
 
@@ -241,12 +252,23 @@ namespace DAP.Tests
             }
         }
 
-        [Fact]
-        public void CopyAndFlipRightClosesAnOpenOutlineWithItsMirrorImage()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CopyAndFlipRightClosesAnOpenOutlineWithItsMirrorImage(bool grouped)
         {
-            using (DrawingForm form = Open(ControlTests.Rectangle, OpenRightSide, "Set Drawing Mode | DrawingModes EditMode | bool false", "Select All", "Copy And Flip Right"))
+            using (DrawingForm form = Open(ControlTests.Rectangle, OpenRightSide, "Set Drawing Mode | DrawingModes EditMode | bool false"))
             {
-                Entity closed = Entities(form).Single();
+                if (grouped)
+                {
+                    Entity open = Entities(form).Single();
+                    Selection member = new Selection();
+                    member.Add(open.GetSelectionItem(), true);
+                    D(form).Remove(open);
+                    D(form).Add(new Group(member));
+                }
+                Run(form, grouped ? "tool New Pointer\nmouse down 1 1.5\nmouse up 1 1.5" : "Select All", "Copy And Flip Right");
+                Entity closed = D(form).DrawingItems.SelectMany(i => i.GetEditables()).OfType<Entity>().Single();
                 Assert.True(closed.IsClosed());
                 AssertBounds(1, 1, 4, 1, closed.GetBoundingRectangle());
             }

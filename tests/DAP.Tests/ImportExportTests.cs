@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -62,9 +63,35 @@ namespace DAP.Tests
             return Encoding.ASCII.GetBytes(pdf.ToString());
         }
 
+        /// <summary>Samples by file name (a dxf's group codes and values split at spaces).</summary>
+        private static readonly Dictionary<string, string> Samples = new Dictionary<string, string>
+        {
+            // In millimetres: an xref block of four lines and a polyline, inserted once at (25.4, 0).
+            ["block.dxf"] = "0 SECTION 2 HEADER 9 $INSUNITS 70 4 0 ENDSEC 0 SECTION 2 BLOCKS 0 BLOCK 2 X 1 x.dwg 10 0 20 0"
+                + string.Concat(Enumerable.Repeat(" 0 LINE 8 0 10 0 20 0 11 0 21 25.4", 4))
+                + " 0 LWPOLYLINE 8 0 90 3 70 0 10 0 20 0 10 25.4 20 0 10 25.4 20 25.4 0 ENDBLK 0 ENDSEC"
+                + " 0 SECTION 2 ENTITIES 0 INSERT 8 0 2 X 10 25.4 20 0 0 ENDSEC 0 EOF",
+            // In inches: an arc seen from below (extrusion 0 0 -1) and a closed POLYLINE whose last vertex bulges.
+            ["mirror.dxf"] = "0 SECTION 2 HEADER 9 $INSUNITS 70 1 0 ENDSEC 0 SECTION 2 ENTITIES"
+                + " 0 ARC 8 0 10 1 20 0 40 1 50 0 51 90 210 0 220 0 230 -1"
+                + " 0 POLYLINE 8 0 66 1 70 1 0 VERTEX 8 0 10 0 20 0 0 VERTEX 8 0 10 2 20 0 0 VERTEX 8 0 10 2 20 2 42 1 0 SEQEND 0 ENDSEC 0 EOF",
+            // A HATCH boundary whose last vertex bulges, then a seed point.
+            ["hatch.dxf"] = "0 SECTION 2 HEADER 9 $INSUNITS 70 1 0 ENDSEC 0 SECTION 2 ENTITIES 0 HATCH 8 0 10 0 20 0 30 0 2 SOLID 70 1 71 0 91 1"
+                + " 92 2 72 1 73 1 93 4 10 0 20 0 10 1 20 0 10 1 20 1 10 0 20 1 42 1 97 0 75 0 76 1 98 1 10 5 20 5 0 ENDSEC 0 EOF",
+            // Scaled and flipped: 2 x 1 inches from (0, 1).
+            ["scale.eps"] = "%!PS-Adobe-3.0 EPSF-3.0\n%%EndProlog\n0 144 translate\n2 -2 scale\n0 0 m\n72 0 l\n72 36 l\nh\nf\n%%EOF\n",
+            // A line along x turning up through a 1 inch fillet.
+            ["arct.eps"] = "%!PS-Adobe-3.0 EPSF-3.0\n%%EndProlog\n0 0 m\n144 0 144 144 72 arct\nS\n%%EOF\n",
+        };
+
         /// <summary>Writes a small file of the named kind (the extension; "pdf.ai" is an Illustrator file in PDF form).</summary>
         private static void WriteSample(string file)
         {
+            if (Samples.TryGetValue(Path.GetFileName(file), out string sample))
+            {
+                File.WriteAllText(file, file.EndsWith(".dxf") ? sample.Replace(' ', '\n') : sample);
+                return;
+            }
             const string eps = "%!PS-Adobe-3.0 EPSF-3.0\n%%BoundingBox: 0 0 288 144\n%%EndProlog\n0 0 m\n144 0 l\n144 72 l\n0 72 l\nh\nf\n"
                 + "200 0 m\n200 72 288 72 288 0 c\nS\n%%EOF\n";
             string name = Path.GetFileName(file);
@@ -123,7 +150,12 @@ namespace DAP.Tests
 
         [Theory]
         [InlineData("shape.dxf", 5, 0, -0.5f, 112.7f / 25.4f, 120.2f / 25.4f)]
+        [InlineData("block.dxf", 5, 1, 0, 1, 1)]
+        [InlineData("mirror.dxf", 2, -2, 0, 4, 2.4142f)]
+        [InlineData("hatch.dxf", 1, -0.5f, 0, 1.5f, 1)]
         [InlineData("shape.eps", 2, 0, 0, 4, 1)]
+        [InlineData("scale.eps", 1, 0, 1, 2, 1)]
+        [InlineData("arct.eps", 1, 0, 0, 2, 1)]
         [InlineData("ps.ai", 2, 0, 0, 4, 1)]
         [InlineData("pdf.ai", 1, 1, 1, 2, 1)]
         [InlineData("shape.pdf", 1, 1, 1, 2, 1)]
@@ -244,10 +276,22 @@ namespace DAP.Tests
             using (DAP.DrawingForm back = Open())
             {
                 RectangleF bounds = Bounds(Entities(form));
-                Run(form, $"Write To EPS | string {file}");
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                try
+                {
+                    // Decimal commas must not reach the file.
+                    CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                    Run(form, $"Write To EPS | string {file}");
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
                 Assert.StartsWith("  0\nSECTION\n  2\nENTITIES\n  0\nPOLYLINE", File.ReadAllText(file).Replace("\r", ""));
                 Run(back, $"Import File | string {file} | string dxf | token");
                 AssertNear(new[] { bounds.X, bounds.Y, bounds.Width, bounds.Height }, Bounds(Entities(back)), 0.001f);
+                // The rectangle and the ellipse's four curves: no stray curve from the first vertex back to itself.
+                Assert.Equal(5, Entities(back).Count);
             }
         }
 
@@ -279,6 +323,15 @@ namespace DAP.Tests
                     Color[] middleRow = Enumerable.Range(0, image.Width).Select(x => image.GetPixel(x, image.Height / 2)).ToArray();
                     Assert.True(middleRow.Take(4).Any(c => c.R < 128) && middleRow.Skip(196).Any(c => c.R < 128));
                     Assert.All(middleRow.Skip(10).Take(180), c => Assert.Equal(Color.White.ToArgb(), c.ToArgb()));
+                }
+
+                // Centred on a 4 x 2 inch sheet in a bitmap sized from the drawing (202 x 104): the sides at a quarter and three quarters.
+                stream.SetLength(0);
+                form.GetDesignControl().Execute("Generate Image", stream, new ImageSpecification { MaintainAspectRatio = true, Center = true, MaterialWidth = 4, MaterialHeight = 2 });
+                using (Bitmap image = new Bitmap(new MemoryStream(stream.ToArray())))
+                {
+                    bool[] dark = Enumerable.Range(0, image.Width).Select(x => image.GetPixel(x, image.Height / 2).R < 128).ToArray();
+                    Assert.True(dark.Skip(45).Take(12).Any(d => d) && dark.Skip(145).Take(12).Any(d => d));
                 }
             }
         }

@@ -45,6 +45,9 @@ namespace DAP.Tests
                 Assert.Equal(VertexType.CurveHood, ellipse.myVerticies[3].IngressType);
                 ControlTests.Run(form, "mouse down 5.707 1.293", "mouse up 5.707 1.293");
                 Assert.Equal(VertexType.Curve, ellipse.myVerticies[2].EgressType);
+                // Run as a line, the job marks the segment under the last click with its own type.
+                ControlTests.Run(form, "Mark Hood");
+                Assert.Equal(VertexType.CurveHood, ellipse.myVerticies[2].EgressType);
             }
         }
 

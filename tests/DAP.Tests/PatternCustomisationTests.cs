@@ -87,6 +87,19 @@ namespace DAP.Tests
         }
 
         [Fact]
+        public void TrailingEdgeCutKeepsAPieceLyingOnTheHood()
+        {
+            using (DrawingForm form = Open())
+            {
+                Rect(form, 0, 0, 20, 10, null, VertexType.CurveHood);
+                Rect(form, 5, 6, 4, 3);
+                Run(form, "Cut Down | float 2");
+                // The piece keeps its part below the cut at 8, and the hood is notched around it.
+                Assert.Equal("8v5c(0,0,20,8) 4v1c(5,6,4,2)", Shapes(form));
+            }
+        }
+
+        [Fact]
         public void VisorCutDownFollowsItsInputsAndDrags()
         {
             using (DrawingForm form = Open())
@@ -189,6 +202,14 @@ namespace DAP.Tests
                 Assert.Equal(new[] { WrapEdgeSkipReason.SpanTouchesWrapTag }, Wrap(hood, 1).SkipReasons);
                 Assert.Equal(new[] { WrapEdgeSkipReason.OutlineNotClosed, WrapEdgeSkipReason.ZeroOrNegativeExtension }, Wrap(open, 0).SkipReasons);
                 Assert.Null(Wrap(open, 0).BuildPreviewTabPath());
+                // A span lying inside the hood segment, and an inward span round the long way of a circle smaller than the extension.
+                Assert.Equal(new[] { WrapEdgeSkipReason.SpanTouchesWrapTag }, new WrapEdgeCommand(control.GetDrawing(), control,
+                    new OutlineSpan(hood, new SpanEndpoint(1, 0.25f, new PointF(2.5f, 4)), new SpanEndpoint(1, 0.75f, new PointF(7.5f, 4))), new WrapEdgeParams { Extension = 1 }, allowCurveEndpoints: true).SkipReasons);
+                Run(form, "tool Draw Ellipse", "mouse down 40 0", "mouse move 42 2", "mouse up 42 2");
+                Entity circle = Entities(form).Last();
+                PointF p = circle.GetVertexAtPosition(0).Position;
+                Assert.Equal(new[] { WrapEdgeSkipReason.InwardOffsetFolds }, new WrapEdgeCommand(control.GetDrawing(), control,
+                    new OutlineSpan(circle, new SpanEndpoint(0, 0.7f, p), new SpanEndpoint(0, 0.3f, p)), new WrapEdgeParams { Extension = 1.5f, Inward = true }, allowCurveEndpoints: true).SkipReasons);
             }
         }
 
@@ -210,6 +231,8 @@ namespace DAP.Tests
                 Run(form, "tool Subtractor", "mouse down 1 2", "mouse up 1 2", "mouse down 11 2", "mouse up 11 2");
                 Assert.Equal("8v0c(0,0,10,4)", Shapes(form));
                 Assert.False(Entities(form).Single().IsInComplexPolygon(new PointF(9, 2)));
+                Run(form, "mouse down 5 6", "mouse up 5 6");
+                Assert.Equal("8v0c(0,0,10,4)", Shapes(form));
             }
         }
 
@@ -223,6 +246,15 @@ namespace DAP.Tests
                 Assert.Equal("g4v0c(0,0,10,4) 4v4c(-1,-1,12,6)", Shapes(form));
                 Run(form, "undo");
                 Assert.Equal("g4v0c(0,0,10,4) 4v0c(0,0,10,4)", Shapes(form));
+            }
+            using (DrawingForm form = Open())
+            {
+                Group group = GroupOf(form, Rect(form, 0, 0, 4, 4), Rect(form, 6, 0, 4, 4));
+                D(form).GetSelection().Add(group.GetSelectionItem(), true);
+                Run(form, "Scale | double 1 | string IN | bool false");
+                Assert.Equal("g4v0c(0,0,4,4) 4v4c(-1,-1,6,6) g4v0c(6,0,4,4) 4v4c(5,-1,6,6)", Shapes(form));
+                Run(form, "undo", "undo");
+                Assert.Equal("[4v0c(0,0,4,4) 4v0c(6,0,4,4)]", Shapes(form));
             }
         }
 
@@ -270,6 +302,7 @@ namespace DAP.Tests
             (f => new TransformMatrixCommand(Select(Rect(f, 0, 0, 10, 4)), 2, 3, 90), "4v0c(-2,3,4,10)"),
             (f => new DeleteVertexCommand(D(f), C(f), new ArrayList { Rect(f, 0, 0, 10, 4).GetVertexAtPosition(1) }, false), "3v0c(0,0,10,4)"),
             (f => new DeleteVertexCommand(D(f), C(f), new ArrayList { Designer(f, Rect(f, 0, 0, 10, 4)).GetVertexAtPosition(1) }, false), "3v0co(0,0,10,4)"),
+            (f => new DeleteSelectionCommand(D(f), C(f), Select(Rect(f, 0, 0, 10, 4).GetVertexAtPosition(1))), "3v0c(0,0,10,4)"),
             (f => new DeleteSegmentCommand(D(f), C(f), Segment(Rect(f, 0, 0, 10, 4), 1)), "2v0c(0,0,10,0)"),
             (f => new DeleteSegmentCommand(D(f), C(f), Segment(Designer(f, Rect(f, 0, 0, 10, 4)), 1)), "4v0co(0,0,10,4)"),
             (f => new SmartCurveV2Command(Segments(Rect(f, 0, 0, 10, 4)), Select(Entities(f)[0]), D(f), C(f)), "4v4c(0,0,10,4)"),

@@ -173,6 +173,9 @@ namespace DAP.Tests
             {
                 Entity e = Entities(form).Single();
                 Assert.Equal("12345AB-1:1/1", form.GetDesignControl().GetDrawing().GetLabel(e));
+                // JA is suffix 261: its bit 8 is kept.
+                Run(form, "Process Part Number | string h12345ja");
+                Assert.Equal("12345JA:1/1", form.GetDesignControl().GetDrawing().GetLabel(e));
                 Run(form, "Process Part Number | string 123456789012");
                 Assert.Equal("123456789012:1/1", form.GetDesignControl().GetDrawing().GetLabel(e));
             }
@@ -275,6 +278,9 @@ namespace DAP.Tests
             {
                 form.GetDesignControl().PlotAsync("MGLPlotter", "Mimaki CG-60SR", false).Wait();
                 Assert.Equal(new[] { "Mimaki CG-60SR\tIN;PU203,203;PD2235,203;PD2235,1219;PD203,1219;PD203,203;SP0;IN;" }, File.ReadAllLines(output));
+                Environment.SetEnvironmentVariable("MIMAKI_DEVICES", "Mimaki CG-60SR|Mimaki CG-130");
+                form.GetDesignControl().PlotAsync("MGLPlotter", "Mimaki2", false).Wait();
+                Assert.StartsWith("Mimaki CG-130\t", File.ReadAllLines(output)[1]);
             }
         }
     }

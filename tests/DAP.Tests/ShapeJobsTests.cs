@@ -137,6 +137,8 @@ namespace DAP.Tests
                 AssertBounds(x, y, width, height, Entities(form).Single().GetBoundingRectangle(true));
                 Run(form, "undo");
                 Assert.Equal(2, Entities(form).Count);
+                Run(form, "undo");
+                Assert.Single(Entities(form));
             }
         }
 
@@ -151,6 +153,10 @@ namespace DAP.Tests
                 AssertBounds(3, 1, 1, 1, halves[1]);
                 Run(form, "undo");
                 AssertBounds(1, 1, 2, 1, Entities(form).Single().GetBoundingRectangle(true));
+                Run(form, "mouse down 5 1", "mouse move 9 2", "mouse up 9 2", "Select All", "Bisect Selection | BisectionType Vertical | float -3");
+                List<RectangleF> pieces = Entities(form).Select(e => e.GetBoundingRectangle(true)).OrderBy(r => r.X).ToList();
+                AssertBounds(0, 1, 1, 1, pieces[0]);
+                AssertBounds(3, 1, 1, 1, pieces[1]);
             }
         }
 
