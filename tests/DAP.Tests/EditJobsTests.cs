@@ -6,6 +6,7 @@ using PartsDesignControl;
 using PartsDesignControl.Command;
 using PartsDesignControl.DrawingItems;
 using PartsDesignControl.Operation;
+using PartsDesignControl.Operation.Font;
 using Xunit;
 using static DAP.Tests.ControlTests;
 
@@ -131,6 +132,20 @@ namespace DAP.Tests
                 Assert.True(d.Left > 1 && d.Right < o.Left && d.Contains(outlines[0].GetBoundingRectangle()) && o.Contains(outlines[2].GetBoundingRectangle()));
                 Assert.Equal(0.91f, d.Height, 2);
             }
+
+            // Vertical text bent on an arc or ellipse stays upright: the foot of an L stays at the bottom, as on straight text.
+            float Foot(TextPathShape shape)
+            {
+                using (DrawingForm form = Open())
+                {
+                    form.GetDesignControl().Execute("Render String", new TextRenderParameters { Text = "L", FontFamily = new FontFamily("DejaVu Sans"), VerticalText = true, PathShape = shape, ArcRadiusInches = 100, EllipseRadiusXInches = 100, EllipseRadiusYInches = 100 });
+                    Entity l = Entities(form).Single();
+                    RectangleF b = l.GetBoundingRectangle();
+                    return (l.myVerticies.OrderBy(v => v.Position.X).Last().Position.Y - b.Top) / b.Height;
+                }
+            }
+            Assert.InRange(Foot(TextPathShape.Arc) - Foot(TextPathShape.None), -0.2f, 0.2f);
+            Assert.InRange(Foot(TextPathShape.Ellipse) - Foot(TextPathShape.None), -0.2f, 0.2f);
         }
 
         [Fact]

@@ -71,6 +71,11 @@ namespace DAP.Tests
             Assert.Equal("(2,2) (2,4) (4,2) (4,4)", Corners(overlap.DrawingPath));
             Assert.Equal(2, overlap.Parents.Count);
 
+            // The edges at a crossing are linked in turn around it, whatever order they meet it in.
+            PolygonMergeResult spike = new PolygonComparison().ProcessPaths(new ArrayList { Rect(0, 0, 4, 4), Path(new PointF(5, 2), new PointF(5, 3), new PointF(2, 1)) });
+            Assert.Equal("(0,0) (0,4) (4,0) (4,1.667) (4,2.333) (4,4) (5,2) (5,3)", Corners((DrawingPathObject)Assert.Single(spike.Unions)));
+            Assert.Equal("(2,1) (4,1.667) (4,2.333)", Corners(Assert.Single(Results(spike.Intersections)).DrawingPath));
+
             // Curved edges are split where the line crosses them and stay curves.
             PolygonMergeResult lens = new PolygonComparison().ProcessPaths(new ArrayList { Circle(2), Rect(1, -1, 4, 2) });
             var inside = Assert.Single(Results(lens.Intersections)).DrawingPath;
