@@ -24,73 +24,73 @@ namespace PartsDesignControl.Operation.VertexOps
                 throw new InvalidOperationParametersException();
             }
             OperationEntityBisection.BisectionType bisectionType = (OperationEntityBisection.BisectionType)args[0];
-            float num2;
+            float offset;
             if (args.Length > 1)
             {
-                num2 = (float)args[1];
+                offset = (float)args[1];
             }
             else
             {
-                num2 = 0f;
+                offset = 0f;
             }
 
             NestedCommandCommand nestedCommandCommand = new NestedCommandCommand();
-            RectangleF overlay2 = GetWorld().GetSelection().GetBoundingRectangle(true);
-            PointF boundsCenter = new PointF((overlay2.Right + overlay2.Left) / 2f, (overlay2.Top + overlay2.Bottom) / 2f);
-            if (overlay2.Width > 0f && overlay2.Height > 0f)
+            RectangleF bounds = GetWorld().GetSelection().GetBoundingRectangle(true);
+            PointF boundsCenter = new PointF((bounds.Right + bounds.Left) / 2f, (bounds.Top + bounds.Bottom) / 2f);
+            if (bounds.Width > 0f && bounds.Height > 0f)
             {
                 Entity rectangle;
                 switch (bisectionType)
                 {
                     case OperationEntityBisection.BisectionType.Horizontal:
                         {
-                            overlay2.Inflate(10f, 0f);
-                            rectangle = CreateRectangle(new PointF(overlay2.Left, boundsCenter.Y + num2), overlay2.Size);
+                            bounds.Inflate(10f, 0f);
+                            rectangle = CreateRectangle(new PointF(bounds.Left, boundsCenter.Y + offset), bounds.Size);
                             break;
                         }
                     default:
                         {
-                            overlay2.Inflate(0f, 10f);
-                            rectangle = CreateRectangle(new PointF(boundsCenter.X + num2, overlay2.Bottom), overlay2.Size);
+                            bounds.Inflate(0f, 10f);
+                            rectangle = CreateRectangle(new PointF(boundsCenter.X + offset, bounds.Bottom), bounds.Size);
                             break;
                         }
                 }
-                ArrayList arrayList = new ArrayList();
+                ArrayList entities = new ArrayList();
                 foreach (SelectionItem selectedItem in GetWorld().GetSelection())
                 {
                     if (selectedItem is EntitySelectionItem)
                     {
                         Entity entity = (Entity)selectedItem.GetItem();
-                        arrayList.Add(entity);
+                        entities.Add(entity);
                     }
                     else if (selectedItem is GroupSelectionItem)
                     {
                         foreach (Entity editable in ((Group)selectedItem.GetItem()).GetEditables())
                         {
-                            arrayList.Add(editable);
+                            entities.Add(editable);
                         }
                     }
                 }
-                ArrayList arrayList2 = new ArrayList();
-                foreach (Entity item in arrayList)
+                ArrayList pieces = new ArrayList();
+                foreach (Entity source in entities)
                 {
-                    foreach (Entity item2 in global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(item, rectangle, GetSettings()))
+                    foreach (Entity piece in global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Difference(source, rectangle, GetSettings()))
                     {
-                        item2.EntityPosition = item.EntityPosition;
-                        item2.EntityVector = item.EntityVector;
-                        item2.ArtworkPosition = item.ArtworkPosition;
-                        item2.ArtworkVector = item.ArtworkVector;
-                        item2.CoverageId = item.CoverageId;
-                        arrayList2.Add(item2);
+                        piece.EntityPosition = source.EntityPosition;
+                        piece.EntityVector = source.EntityVector;
+                        piece.ArtworkPosition = source.ArtworkPosition;
+                        piece.ArtworkVector = source.ArtworkVector;
+                        piece.CoverageId = source.CoverageId;
+                        pieces.Add(piece);
                     }
-                    foreach (Entity item3 in global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Intersection(item, rectangle, GetSettings()))
+                    foreach (Entity piece in global::PartsDesignControl.DrawingPathLib.Boolean.SkiaPathHelper.Intersection(source, rectangle, GetSettings()))
                     {
-                        item3.EntityPosition = item.EntityPosition;
-                        item3.EntityVector = item.EntityVector;
-                        item3.ArtworkPosition = item.ArtworkPosition;
-                        item3.ArtworkVector = item.ArtworkVector;
-                        item3.CoverageId = item.CoverageId;
-                        arrayList2.Add(item3);
+                        piece.EntityPosition = source.EntityPosition;
+                        piece.EntityVector = source.EntityVector;
+                        piece.ArtworkPosition = source.ArtworkPosition;
+                        piece.ArtworkVector = source.ArtworkVector;
+                        piece.CoverageId = source.CoverageId;
+                        pieces.Add(piece);
                     }
                 }
                 DeleteSelectionCommand deleteSelectionCommand = new DeleteSelectionCommand(GetWorld(), GetWorld().DrawingSettings, GetWorld().GetSelection());
@@ -98,38 +98,38 @@ namespace PartsDesignControl.Operation.VertexOps
                 nestedCommandCommand.AddCommand(deleteSelectionCommand);
                 Selection selection = new Selection();
                 Selection selection2 = new Selection();
-                foreach (Entity item4 in arrayList2)
+                foreach (Entity piece in pieces)
                 {
-                    System.Drawing.RectangleF rectangleF = item4.GetBoundingRectangle(true);
+                    System.Drawing.RectangleF pieceBounds = piece.GetBoundingRectangle(true);
                     if (bisectionType == OperationEntityBisection.BisectionType.Horizontal)
                     {
-                        float num3 = System.Math.Abs(boundsCenter.Y + num2 - rectangleF.Bottom);
-                        float num4 = System.Math.Abs(boundsCenter.Y + num2 - rectangleF.Top);
-                        if (num3 > num4)
+                        float distanceToBottom = System.Math.Abs(boundsCenter.Y + offset - pieceBounds.Bottom);
+                        float distanceToTop = System.Math.Abs(boundsCenter.Y + offset - pieceBounds.Top);
+                        if (distanceToBottom > distanceToTop)
                         {
-                            selection.Add(item4.GetSelectionItem(), true);
+                            selection.Add(piece.GetSelectionItem(), true);
                         }
                         else
                         {
-                            selection2.Add(item4.GetSelectionItem(), true);
+                            selection2.Add(piece.GetSelectionItem(), true);
                         }
                     }
                     else
                     {
-                        float num5 = System.Math.Abs(boundsCenter.X + num2 - rectangleF.Left);
-                        float num6 = System.Math.Abs(boundsCenter.X + num2 - rectangleF.Right);
-                        if (num5 > num6)
+                        float distanceToLeft = System.Math.Abs(boundsCenter.X + offset - pieceBounds.Left);
+                        float distanceToRight = System.Math.Abs(boundsCenter.X + offset - pieceBounds.Right);
+                        if (distanceToLeft > distanceToRight)
                         {
-                            selection.Add(item4.GetSelectionItem(), true);
+                            selection.Add(piece.GetSelectionItem(), true);
                         }
                         else
                         {
-                            selection2.Add(item4.GetSelectionItem(), true);
+                            selection2.Add(piece.GetSelectionItem(), true);
                         }
                     }
 
 
-                    AddDrawingItemToDrawingCommand command = new AddDrawingItemToDrawingCommand(GetWorld(), item4);
+                    AddDrawingItemToDrawingCommand command = new AddDrawingItemToDrawingCommand(GetWorld(), piece);
                     nestedCommandCommand.AddCommand(command);
                     command.Execute();
                 }
