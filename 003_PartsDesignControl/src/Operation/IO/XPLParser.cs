@@ -149,26 +149,26 @@ namespace PartsDesignControl.Operation.IO
 
                         VertexType inType = VertexType.FromInt(r.ReadInt16( ));
                         float inX = r.ReadSingle( ) ;
-                        float inY = r.ReadSingle( ) ;
-                        float outX = r.ReadSingle( );
+                        float figY = r.ReadSingle( ) ;
                         float outY = r.ReadSingle( );
+                        float inY = r.ReadSingle( );
                         VertexType outType = VertexType.FromInt(r.ReadInt16( ));
+                        float outX = r.ReadSingle( );
                         float figX = r.ReadSingle( );
-                        float figY = r.ReadSingle( );
                         
                         inX *= factor;
+                        figY *= factor;
+                        outY *= factor;
                         inY *= factor;
                         outX *= factor;
-                        outY *= factor;
                         figX *= factor;
-                        figY *= factor;
 
-                        Vertex v = new Vertex(ent, figY, inY );
+                        Vertex v = new Vertex(ent, figX, figY );
                         v.EgressType = outType;
                         v.IngressType = inType;
 
-                        v.EgressControlPoint.Position = new PointF( figX, outX );
-                        v.IngressControlPoint.Position = new PointF( inX, outY );
+                        v.EgressControlPoint.Position = new PointF( outX, outY );
+                        v.IngressControlPoint.Position = new PointF( inX, inY );
 
                         ent.AddVertexAndPreserve( v );
                     }                
