@@ -1,5 +1,5 @@
 // Stand-in for BitmapToVector (the Potrace port, not served here): the tracing parameters that
-// 003_PartsDesignControl's ImageImporter sets.
+// PartsDesignControl's ImageImporter sets.
 namespace BitmapToVector
 {
     /// <summary>

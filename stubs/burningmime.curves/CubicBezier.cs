@@ -1,5 +1,5 @@
 // Stand-in for burningmime.curves (the curve-fitting library, not served here): only its
-// CubicBezier struct, with the members 003_PartsDesignControl uses (the four control points,
+// CubicBezier struct, with the members PartsDesignControl uses (the four control points,
 // Sample and Derivative).
 using System.Numerics;
 

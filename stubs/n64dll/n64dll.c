@@ -1,7 +1,7 @@
 /*
  * Stand-in for n64dll.dll, the native NestLib nesting engine (an outside library that is not here).
  * It exports only the functions the project calls: NestLibEngine and NestLibGeometryConverter
- * (003_PartsDesignControl/src/Nesting/Infrastructure/NestLib) and CountMaximizerStrategy
+ * (PartsDesignControl/src/Nesting/Infrastructure/NestLib) and CountMaximizerStrategy
  * (NSetFitMaxOnLast, NSetFitClusterFirst, NOptSetNestedLenAsTrialSelectionCriteria, NOptSelectTrialSet).
  * Strings come as UTF-8 (the declarations use the default CharSet), error codes are NestingErrorType's.
  *

@@ -1,5 +1,5 @@
 // Stand-in for BitmapToVector.SkiaSharp (the Potrace port's SkiaSharp adapter, not served here):
-// PotraceSkiaSharp.Trace as 003_PartsDesignControl's ImageImporter calls it. A small tracer in
+// PotraceSkiaSharp.Trace as PartsDesignControl's ImageImporter calls it. A small tracer in
 // Potrace's steps: the outlines of the dark pixels, a polygon within a pixel of each, then
 // corners or curves at its vertices by Potrace's alpha rule, and optionally joined curves.
 using System;
