@@ -647,7 +647,7 @@ public class DXFImporter : FileImporter
             var blockDef = kvp.Value;
             if (string.IsNullOrEmpty(blockDef.XrefPath)) continue; // Not an Xref
             if (blockDef.Entities.Count < 5) continue; // Skip trivially small blocks
-            if (mReferencedBlocks != null && mReferencedBlocks.Contains(kvp.Key)) continue;
+            if (mReferencedBlocks.Contains(kvp.Key)) continue;
 
             // At depth 0, insert this block with identity transform
             int depth = 0;
@@ -1944,7 +1944,7 @@ public class DXFImporter : FileImporter
         try
         {
             if (string.IsNullOrEmpty(blockName)) return;
-            mReferencedBlocks?.Add(blockName);
+            mReferencedBlocks.Add(blockName);
             // Prevent infinite recursion from malformed DXF files
             if (depth > 10) return;
             if (mBlockDefs != null && mBlockDefs.ContainsKey(blockName))
