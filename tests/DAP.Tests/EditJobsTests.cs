@@ -250,6 +250,16 @@ namespace DAP.Tests
                 D(form).AddEditable(line);
                 Run(form, OpenRightSide);
                 Assert.Contains(line, Entities(form));
+                // Two corners deleted leave two points: the outline goes, comes back on undo and goes again on redo.
+                Entity opened = Entities(form).Single(e => e != line);
+                D(form).GetSelection().Add(opened.GetVertexAtPosition(0).GetSelectionItem(), true);
+                D(form).GetSelection().Add(opened.GetVertexAtPosition(1).GetSelectionItem(), true);
+                Run(form, "Delete Open Entity");
+                Assert.Equal(new[] { line }, Entities(form));
+                Run(form, "undo");
+                Assert.Contains(opened, Entities(form));
+                Run(form, "redo");
+                Assert.Equal(new[] { line }, Entities(form));
             }
         }
 

@@ -296,6 +296,7 @@ namespace DAP.Tests
             (f => new SplitEntityCommand(D(f), C(f), Rect(f, 0, 0, 10, 4), new PointF(5, 5), new PointF(5, 9)), "4v0c(0,0,10,4)"),
             (f => new SplitEntityCommand(D(f), C(f), Rect(f, 0, 0, 10, 4), new PointF(-1, 2), new PointF(11, 2), true, 1, 0.3f), "6v6c(0,-0.4,10,2.5) 6v6c(0,2.59,10,1.81)"),
             (f => new FilletCornerCommand(D(f), Select(Rect(f, 0, 0, 10, 4)), C(f), 0.5f, new List<int> { 1 }), "5v3c(0,0,10,4)"),
+            (f => new FilletSegmentCommand(D(f), Rect(f, 0, 0, 10, 4), C(f), 1, new PointF(9, 3)), "5v3c(0,0,10,4)"),
             (f => new FilletSegmentCommand(D(f), Rect(f, 0, 0, 10, 4), C(f), 1, new PointF(9, 3), 1, 0.9f, new PointF(9, 4), 2, 0.25f, new PointF(10, 3)), "5v3c(0,0,10,4)"),
             (f => { Entity e = Rect(f, 0, 0, 10, 4); SmartCurveV2Command curves = new SmartCurveV2Command(Segments(e), Select(e), D(f), C(f)); curves.Execute(); return new RadiusSelectionEdgesCommand(D(f), Select(curves.GetNewEntity()), C(f)); }, "8v8c(0,0,10,4)"),
             (f => { Entity e = Rect(f, 0, 0, 10, 4); Rect(f, 1, 1, 2, 2); return new ZorderArrangeCommand(D(f), ZorderArrangeCommand.ZorderArrangeType.SendToBack, e); }, "4v0c(1,1,2,2) 4v0c(0,0,10,4)"),

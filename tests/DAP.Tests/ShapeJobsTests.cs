@@ -225,6 +225,10 @@ namespace DAP.Tests
                 Run(form, "mouse down 5 1.5", "mouse up 5 1.5");
                 Assert.Equal("New Pointer", form.GetDesignControl().GetCurrentTool());
                 Assert.Single(D(form).DrawingItems.OfType<TSquareRulerLine>());
+                // Its corner, dragged in steps under half a grid cell, still follows the mouse.
+                Run(form, "Set Drawing Mode | DrawingModes MoveGirdLine | bool true", "Set Drawing Mode | DrawingModes SnapToGrid | bool true",
+                    "mouse down 2 1.5", "mouse move 2.1 1.5", "mouse move 2.2 1.5", "mouse move 2.3 1.5", "mouse move 2.4 1.5", "mouse up 2.4 1.5");
+                Assert.Equal(2.5f, square.Start.X, 3);
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using PartsDesignControl.Operation.Positioning.Nesting.Nestlib;
 
 namespace Nestlib;
 
@@ -17,10 +18,10 @@ public class ApiUtil
     public static extern int NPartCheckPartInPart2(ref int Result);
     
     [DllImport("n64dll.dll", CallingConvention = CallingConvention.Cdecl)]
-    public static extern int NPartCheckMinimumDistance(System.Type Type, ref double Result);
+    public static extern int NPartCheckMinimumDistance(MinimumDistanceType Type, ref double Result);
     
     [DllImport("n64dll.dll", CallingConvention = CallingConvention.Cdecl)]  
-    public static extern int NPartCheckMinimumDistanceWithPoints(System.Type Type, ref double Result, ref double FirstPointXCoord, ref double FirstPointYCoord, ref double SecondPointXCoord, ref double SecondPointYCoord);
+    public static extern int NPartCheckMinimumDistanceWithPoints(MinimumDistanceType Type, ref double Result, ref double FirstPointXCoord, ref double FirstPointYCoord, ref double SecondPointXCoord, ref double SecondPointYCoord);
 
     [DllImport("n64dll.dll", CallingConvention = CallingConvention.Cdecl)]
     public static extern int NPartCheckMinimumDistanceAlongAngle(double Angle, ref double Result, ref double FirstPointXCoord, ref double FirstPointYCoord, ref double SecondPointXCoord, ref double SecondPointYCoord);

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 using PartsDesignControl.Operation.Positioning.Nesting.Nestlib;
 
 namespace Nestlib;
@@ -126,7 +127,7 @@ public class RemApi
 	public static extern int NGenerateRemnantSheet();
 
 	[DllImport("n64dll.dll", CallingConvention = CallingConvention.Cdecl)]
-	public static extern int NGetRemnantSheet(ref char sheetName, ref int instance, ref int nRemnantSheets);
+	public static extern int NGetRemnantSheet(StringBuilder sheetName, ref int instance, ref int nRemnantSheets);
 
 	[DllImport("n64dll.dll", CallingConvention = CallingConvention.Cdecl)]
 	public static extern int NGetRemnantSheetInfo(int layoutIdx, int remShtIdx, ref int nProfiles);

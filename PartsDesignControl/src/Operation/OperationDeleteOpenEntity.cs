@@ -189,6 +189,7 @@ namespace PartsDesignControl.Operation
 
             // Check for items that have fewer than three points left
             // Such items are removed
+            Selection shortItems = new Selection();
             foreach (DrawingItem item in world.EditablesList.ToList())
             {
                 if (item is Group group)
@@ -198,7 +199,7 @@ namespace PartsDesignControl.Operation
                     {
                         if (member.GetPoints().Count() < 3 && !openBefore.Contains(member))
                         {
-                            group.Remove(member.GetSelectionItem());
+                            shortItems.Add(member.GetSelectionItem());
                         }
                     }
                 }
@@ -207,10 +208,15 @@ namespace PartsDesignControl.Operation
                     // Check standalone entities
                     if (item.GetPoints().Count() < 3 && !openBefore.Contains(item))
                     {
-                        world.Remove(item);
-                        world.RemoveEditable(item);
+                        shortItems.Add(item.GetSelectionItem());
                     }
                 }
+            }
+            if (shortItems.Count() > 0)
+            {
+                DeleteSelectionCommand deleteSelectionCommand = new DeleteSelectionCommand(world, settings, shortItems);
+                deleteSelectionCommand.Execute();
+                nestedCommand.AddCommand(deleteSelectionCommand);
             }
 
             GetHistory().Add(nestedCommand);

@@ -311,8 +311,8 @@ public class RulerHandlerOperationWrapper: GenericOperationWrapper
                     if (Math.Abs(correctedDeltaX) > 0.00001f || Math.Abs(correctedDeltaY) > 0.00001f)
                     {
                         mEditingTSquare.Translate(correctedDeltaX, correctedDeltaY);
+                        mLastPosition = mPoint;
                     }
-                    mLastPosition = mPoint;
                     break;
 
                 case TSquareHitPart.PrimaryLine:

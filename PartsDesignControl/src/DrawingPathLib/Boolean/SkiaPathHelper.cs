@@ -1171,13 +1171,12 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
                     entityPath.Transform(scaleUp, scaledEntity);
                     circlePath.Transform(scaleUp, scaledCircle);
 
-                    // Intersect (rather than difference) the entity with the circle.
-                    // Intersection directly gives us the rounded part — it cleanly
-                    // excludes the triangular corner notch inside the circle that
-                    // Difference leaves behind as a separate contour.
+                    // Subtract the circle from the entity. The difference keeps the
+                    // entity with the circle's outer (major) arc, and leaves the
+                    // triangular corner notch as a separate contour.
                     using (SKPath resultPath = new SKPath())
                     {
-                        bool opSuccess = scaledEntity.Op(scaledCircle, SKPathOp.Intersect, resultPath);
+                        bool opSuccess = scaledEntity.Op(scaledCircle, SKPathOp.Difference, resultPath);
                         if (!opSuccess)
                             return null;
 
@@ -1190,9 +1189,7 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
                             resultPath.Transform(scaleDown, unscaledPath);
 
                             // Convert back to entities and keep only the largest one
-                            // (Intersection produces exactly the rounded corner path,
-                            // but guard against edge-case multi-contour results by
-                            // preferring the biggest shape.)
+                            // (the entity, not the corner notch).
                             ArrayList results = SkPathToEntities(unscaledPath, settings, parent: entity, minVertexCount: 3);
 
                             Entity bestResult = null;
@@ -1298,7 +1295,7 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
             float startAngle = (float)(Math.Atan2(startPos.Y - cy, startPos.X - cx) * 180.0 / Math.PI);
             float endAngle = (float)(Math.Atan2(endPos.Y - cy, endPos.X - cx) * 180.0 / Math.PI);
 
-            double sweep = (endAngle - startAngle + 360.0) % 360.0;
+            double sweep = (startAngle - endAngle + 360.0) % 360.0;
             if (sweep < 0.001) sweep = 360.0;
 
             // Only replace if the sweep is greater than 180° (major arc)
@@ -1307,7 +1304,7 @@ namespace PartsDesignControl.DrawingPathLib.Boolean
 
             // Compute the minor arc replacement
             var newSegments = global::PartsDesignControl.IO.GeometryConversion.ArcToBezier(
-                cx, cy, radius, startAngle, endAngle, false);
+                cx, cy, radius, startAngle, endAngle, true);
 
             if (newSegments == null || newSegments.Count == 0)
                 return;
